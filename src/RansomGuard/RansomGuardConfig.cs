@@ -92,7 +92,7 @@ public class RansomGuardConfig
         // leaving a half-written config in place.
         string text = path + StringDecoder.GetString210();
         File.WriteAllText(text, contents, Encoding.UTF8);
-        File.Move(text, path, overwrite: true);
+        File.Delete(path); File.Move(text, path);
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ public class RansomGuardConfig
         IgnoredExtensions = new HashSet<string>(from extension in IgnoredExtensions
             where !string.IsNullOrWhiteSpace(extension)
             select extension.Trim().ToLowerInvariant() into extension
-            select extension.StartsWith('.') ? extension : StringDecoder.GetString32() + extension, StringComparer.OrdinalIgnoreCase);
+            select extension.StartsWith(".") ? extension : StringDecoder.GetString32() + extension, StringComparer.OrdinalIgnoreCase);
         // Directories are expanded, made absolute and given exactly one trailing separator. This
         // lets a prefix match in IsIgnoredDirectory stop at a folder boundary.
         IgnoredDirectories = new HashSet<string>(from directory in IgnoredDirectories

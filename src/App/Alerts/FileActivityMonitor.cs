@@ -808,7 +808,7 @@ namespace App.Alerts
             {
                 return false;
             }
-            string extension = new string(path.Slice(dotIndex, path.Length - dotIndex)).ToLowerInvariant();
+            string extension = path.Slice(dotIndex, path.Length - dotIndex).ToString().ToLowerInvariant();
             if (this.builtInIgnoredExtensions.Contains(extension))
             {
                 return true;
@@ -824,7 +824,7 @@ namespace App.Alerts
             }
             // Process paths are checked against the configured directories only, not the built-in
             // ones.
-            string normalized = new string(TrimTrailingSeparators(path.AsSpan())).ToLowerInvariant();
+            string normalized = TrimTrailingSeparators(path.AsSpan()).ToString().ToLowerInvariant();
             foreach (string directory in this.ignoredDirectories)
             {
                 if (normalized.StartsWith(directory, StringComparison.Ordinal))
@@ -841,7 +841,7 @@ namespace App.Alerts
             {
                 return false;
             }
-            string normalized = new string(TrimTrailingSeparators(path.AsSpan())).ToLowerInvariant();
+            string normalized = TrimTrailingSeparators(path.AsSpan()).ToString().ToLowerInvariant();
             foreach (string directory in this.ignoredDirectories)
             {
                 if (normalized.StartsWith(directory, StringComparison.Ordinal))
@@ -897,7 +897,7 @@ namespace App.Alerts
         {
             try
             {
-                return new string(TrimTrailingSeparators(path.Trim().Replace('/', '\\').AsSpan()));
+                return TrimTrailingSeparators(path.Trim().Replace('/', '\\').AsSpan()).ToString();
             }
             catch
             {
@@ -914,7 +914,7 @@ namespace App.Alerts
             {
                 return string.Empty;
             }
-            string extension = new string(span.Slice(dotIndex, span.Length - dotIndex));
+            string extension = span.Slice(dotIndex, span.Length - dotIndex).ToString();
             return extension.ToLowerInvariant();
         }
 

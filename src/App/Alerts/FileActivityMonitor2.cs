@@ -199,7 +199,7 @@ namespace App.Alerts
                 return;
             }
 
-            string exePath = Environment.ProcessPath ?? throw new InvalidOperationException(StringDecoder.GetString41());
+            string exePath = Process.GetCurrentProcess().MainModule?.FileName ?? throw new InvalidOperationException(StringDecoder.GetString41());
 
             ProcessStartInfo startInfo = new ProcessStartInfo
             {
@@ -658,7 +658,7 @@ namespace App.Alerts
                         continue;
                     }
 
-                    if (fileReady.IsCompletedSuccessfully && fileReady.Result)
+                    if (fileReady.Status == TaskStatus.RanToCompletion && fileReady.Result)
                     {
                         while (fileReader.TryRead(out ProcessActivityEventArgs fileArgs))
                         {
@@ -666,7 +666,7 @@ namespace App.Alerts
                         }
                     }
 
-                    if (renameReady.IsCompletedSuccessfully && renameReady.Result)
+                    if (renameReady.Status == TaskStatus.RanToCompletion && renameReady.Result)
                     {
                         while (renameReader.TryRead(out ProcessEventArgs renameArgs))
                         {

@@ -19,7 +19,7 @@ using System.Windows.Forms;
 namespace App.Alerts {
     internal class MainForm : Form {
         // Persistent storage inside the application folder
-        private static readonly string AppDataFolder = StringDecoder.GetString724();
+        private static readonly string AppDataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StringDecoder.GetString724());
         private static readonly string ConfigPath = Path.Combine(AppDataFolder, StringDecoder.GetString725());
         private static readonly string BackupFolder = Path.Combine(AppDataFolder, StringDecoder.GetString726());
         private readonly NotifyIcon trayIcon;
@@ -79,7 +79,7 @@ namespace App.Alerts {
             uiPumpTimer.Tick += OnUiPumpTick;
             uiPumpTimer.Start();
             // Apply persisted view mode
-            viewModeCombo.SelectedIndex = Math.Clamp(config.ViewModeIndex, 0, viewModeCombo.Items.Count - 1);
+            viewModeCombo.SelectedIndex = Math.Min(Math.Max(config.ViewModeIndex, 0), viewModeCombo.Items.Count - 1);
             ApplyViewMode(viewModeCombo.SelectedIndex, true);
             // Load persisted log row limit
             maxLogRows = ClampRowLimit(Math.Max(100, config.MaxLogRows));
@@ -560,7 +560,7 @@ namespace App.Alerts {
                         // For a rename, the location opened is the path after the arrow, which is
                         // the file's new name.
                         if (filePath.Contains('→')) {
-                            var parts = filePath.Split(new[] { '→' }, 2, StringSplitOptions.TrimEntries);
+                            var parts = filePath.Split(new[] { '→' }, 2).Select(part => part.Trim()).ToArray();
                             if (parts.Length == 2) target = parts[1];
                         } else {
                             target = filePath;
@@ -798,7 +798,7 @@ namespace App.Alerts {
                     try {
                         // A rename is stored as "old → new" in the path cell; the tooltip splits
                         // it into two labelled lines.
-                        var parts = full.Split(new[] { StringDecoder.GetString640() }, 2, StringSplitOptions.TrimEntries);
+                        var parts = full.Split(new[] { StringDecoder.GetString640() }, 2, StringSplitOptions.None).Select(part => part.Trim()).ToArray();
                         if (parts.Length == 2) combined = $"{StringDecoder.GetString641()}{Environment.NewLine}{parts[0]}{StringDecoder.GetString642()}{Environment.NewLine}{parts[1]}"; else combined = full;
                     } catch { combined = full; }
                 } else {
@@ -929,7 +929,7 @@ namespace App.Alerts {
                     sha = !string.IsNullOrWhiteSpace(hashCell) ? hashCell : StringDecoder.GetString646();
                     var chain = BuildProcessChain(pid);
                     if (!string.IsNullOrWhiteSpace(chain)) {
-                        var segments = chain.Split(StringDecoder.GetString640(), StringSplitOptions.RemoveEmptyEntries);
+                        var segments = chain.Split(new[] { StringDecoder.GetString640() }, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < segments.Length; i++) {
                             var text = segments[i].Trim();
                             // Each deeper ancestor is indented by two more padding characters. For
@@ -1015,7 +1015,7 @@ namespace App.Alerts {
                         if (!string.IsNullOrWhiteSpace(hashValue) && logGrid.Columns.Contains(StringDecoder.GetString629())) row.Cells[StringDecoder.GetString629()].Value = hashValue;
                         sha = !string.IsNullOrWhiteSpace(hashValue) ? hashValue : StringDecoder.GetString646();
                     }
-                    var chain = BuildProcessChain(pid).Split(StringDecoder.GetString640(), StringSplitOptions.RemoveEmptyEntries);
+                    var chain = BuildProcessChain(pid).Split(new[] { StringDecoder.GetString640() }, StringSplitOptions.RemoveEmptyEntries);
                     additionalChain = new(chain.Length);
                     for (int i = 0; i < chain.Length; i++) {
                         var segment = chain[i].Trim();
@@ -1131,7 +1131,7 @@ namespace App.Alerts {
                     var ext = Path.GetExtension(path);
                     if (string.IsNullOrWhiteSpace(ext)) continue;
                     ext = ext.Trim().ToLowerInvariant();
-                    if (!ext.StartsWith('.')) ext = StringDecoder.GetString32() + ext;
+                    if (!ext.StartsWith(".")) ext = StringDecoder.GetString32() + ext;
                     _ = extensions.Add(ext);
                 }
                 if (extensions.Count == 0) { _ = MessageBox.Show(StringDecoder.GetString669(), StringDecoder.GetString611(), MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
@@ -1166,7 +1166,7 @@ namespace App.Alerts {
                     // Separators are made uniform and a trailing backslash is added, matching the
                     // format AddLogRow uses for prefix comparison.
                     exeDirPath = exeDirPath.Replace('/', '\\');
-                    if (!exeDirPath.EndsWith('\\')) exeDirPath += StringDecoder.GetString27();
+                    if (!exeDirPath.EndsWith("\\")) exeDirPath += StringDecoder.GetString27();
                     _ = directories.Add(exeDirPath);
                 }
                 if (directories.Count == 0) { _ = MessageBox.Show(StringDecoder.GetString675(), StringDecoder.GetString613(), MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
@@ -1445,7 +1445,7 @@ namespace App.Alerts {
                 // boundaries. For example, C:\Data\ matches C:\Data\x.txt but not
                 // C:\DataOld\x.txt; the ignore-folder handler stores its entries with the same
                 // trailing backslash.
-                if (!string.IsNullOrWhiteSpace(currentDirectory) && !currentDirectory.EndsWith('\\')) currentDirectory += StringDecoder.GetString27();
+                if (!string.IsNullOrWhiteSpace(currentDirectory) && !currentDirectory.EndsWith("\\")) currentDirectory += StringDecoder.GetString27();
 
                 if (config.IgnoredDirectories.Any(s => currentDirectory.StartsWith(s, StringComparison.OrdinalIgnoreCase))) return;
             } catch { }
@@ -1778,7 +1778,7 @@ namespace App.Alerts {
                 // Persist after changing the scheduled task
                 config.Save(ConfigPath);
             } catch (Exception ex) {
-                MessageBox.Show(StringDecoder.GetString1363() + ex.Message, StringDecoder.GetString1364(), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(StringDecoder.LookupString1363() + ex.Message, StringDecoder.LookupString1364(), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // If registering or removing the task fails, the toggle is flipped back. The
                 // configuration is not saved in that case.
                 startupToggle.SetChecked(!startupToggle.GetChecked());
@@ -1788,10 +1788,10 @@ namespace App.Alerts {
             await Task.Run(() => {
                 try {
                     var exePath = Application.ExecutablePath;
-                    var taskName = StringDecoder.GetString1350();
+                    var taskName = StringDecoder.LookupString1350();
                     // Single quotes in the executable path are doubled before the path goes into
                     // the PowerShell command.
-                    var psCommand = $"{StringDecoder.GetString1351()}{taskName}{StringDecoder.GetString1352()}{exePath.Replace("'", "''")}{StringDecoder.GetString1353()}{StringDecoder.GetString1354()}";
+                    var psCommand = $"{StringDecoder.LookupString1351()}{taskName}{StringDecoder.LookupString1352()}{exePath.Replace("'", "''")}{StringDecoder.LookupString1353()}{StringDecoder.LookupString1354()}";
 
                     using var process = Process.Start(new ProcessStartInfo {
                         FileName = StringDecoder.GetString902(),
@@ -1808,22 +1808,22 @@ namespace App.Alerts {
                         process.WaitForExit();
                         if (process.ExitCode != 0) {
                             var error = process.StandardError.ReadToEnd();
-                            throw new Exception($"{StringDecoder.GetString1355()}{process.ExitCode}{StringDecoder.GetString7()}{error}");
+                            throw new Exception($"{StringDecoder.LookupString1355()}{process.ExitCode}{StringDecoder.GetString7()}{error}");
                         }
                     }
                 } catch (Exception ex) {
-                    throw new Exception(StringDecoder.GetString1356() + ex.Message, ex);
+                    throw new Exception(StringDecoder.LookupString1356() + ex.Message, ex);
                 }
             });
         }
         private async Task RemoveStartupTaskAsync() {
             await Task.Run(() => {
                 try {
-                    var taskName = StringDecoder.GetString1350();
+                    var taskName = StringDecoder.LookupString1350();
 
                     using var process = Process.Start(new ProcessStartInfo {
                         FileName = StringDecoder.GetString902(),
-                        Arguments = StringDecoder.GetString1357() + taskName + StringDecoder.GetString1358(),
+                        Arguments = StringDecoder.LookupString1357() + taskName + StringDecoder.LookupString1358(),
                         UseShellExecute = false,
                         CreateNoWindow = true,
                         RedirectStandardOutput = true,
@@ -1835,22 +1835,22 @@ namespace App.Alerts {
                         // Exit code 1 means task doesn't exist - that's fine
                         if (process.ExitCode != 0 && process.ExitCode != 1) {
                             var error = process.StandardError.ReadToEnd();
-                            throw new Exception($"{StringDecoder.GetString1355()}{process.ExitCode}{StringDecoder.GetString7()}{error}");
+                            throw new Exception($"{StringDecoder.LookupString1355()}{process.ExitCode}{StringDecoder.GetString7()}{error}");
                         }
                     }
                 } catch (Exception ex) {
-                    throw new Exception(StringDecoder.GetString1359() + ex.Message, ex);
+                    throw new Exception(StringDecoder.LookupString1359() + ex.Message, ex);
                 }
             });
         }
         private async Task<bool> IsStartupTaskRegisteredAsync() {
             return await Task.Run(() => {
                 try {
-                    var taskName = StringDecoder.GetString1350();
+                    var taskName = StringDecoder.LookupString1350();
 
                     using var process = Process.Start(new ProcessStartInfo {
                         FileName = StringDecoder.GetString902(),
-                        Arguments = StringDecoder.GetString1360() + taskName + StringDecoder.GetString517(),
+                        Arguments = StringDecoder.LookupString1360() + taskName + StringDecoder.GetString517(),
                         UseShellExecute = false,
                         CreateNoWindow = true,
                         RedirectStandardOutput = true,
@@ -1889,8 +1889,8 @@ namespace App.Alerts {
                             // Parse output to extract Execute path
                             var lines = output.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                             foreach (var line in lines) {
-                                if (line.StartsWith(StringDecoder.GetString1362(), StringComparison.OrdinalIgnoreCase)) {
-                                    return line.Substring(StringDecoder.GetString1362().Length).Trim().Trim('"');
+                                if (line.StartsWith(StringDecoder.LookupString1362(), StringComparison.OrdinalIgnoreCase)) {
+                                    return line.Substring(StringDecoder.LookupString1362().Length).Trim().Trim('"');
                                 }
                             }
                         }
@@ -2031,7 +2031,7 @@ namespace App.Alerts {
             }
             protected override void OnRenderButtonBackground(ToolStripItemRenderEventArgs e) {
                 if (e.Item is ToolStripButton button) {
-                    bool isSearchClear = string.Equals(button.Name, StringDecoder.GetString1349(), StringComparison.Ordinal);
+                    bool isSearchClear = string.Equals(button.Name, StringDecoder.LookupString1349(), StringComparison.Ordinal);
                     var rect = new Rectangle(Point.Empty, e.Item.Size);
                     if (isSearchClear) {
                         using (var brush = new SolidBrush(ThemeColors.PanelBackground)) e.Graphics.FillRectangle(brush, rect);
@@ -2061,7 +2061,7 @@ namespace App.Alerts {
                 }
             }
             protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e) {
-                if (e.Item is ToolStripButton button && string.Equals(button.Name, StringDecoder.GetString1349(), StringComparison.Ordinal)) {
+                if (e.Item is ToolStripButton button && string.Equals(button.Name, StringDecoder.LookupString1349(), StringComparison.Ordinal)) {
                     bool active = button.Selected || button.Pressed;
                     e.TextColor = active ? HighlightColor : Color.Gray;
                 }

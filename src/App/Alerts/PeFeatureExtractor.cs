@@ -899,22 +899,22 @@ namespace App.Alerts
                 StringDecoder.GetString515(), StringDecoder.GetString1134()+targetPath_Anonym, StringDecoder.GetString1135()+Path.GetExtension(filePath).ToLower(), StringDecoder.GetString1136()+md5, StringDecoder.GetString1137()+size.ToString(), StringDecoder.GetString515(), StringDecoder.GetString1138(), StringDecoder.GetString515(),
                 StringDecoder.GetString1139()+ImportsCheck.ToString(StringDecoder.GetString1140())+StringDecoder.GetString1141(), StringDecoder.GetString1142()+LastSectionEntropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1143()+string.Format(StringDecoder.GetString1144(), S_OH_IAT_VirtAddr),
                 StringDecoder.GetString1145()+ImpHash, StringDecoder.GetString1146()+ImportedFunctionsCount.ToString(), StringDecoder.GetString1147()+Sec1_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1148()+Sec2_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1149()+Sec3_Entropy.ToString(StringDecoder.GetString1140()),
-                StringDecoder.GetString1150()+Sec4_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1151()+Sec5_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1152()+Sec6_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1153()+Sec7_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1154()+Sec8_Entropy.ToString(StringDecoder.GetString1140()),
-                StringDecoder.GetString1155()+Sec9_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1156()+Sec10_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1157()+Sec11_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.GetString1158()+FreeSpace.ToString(), StringDecoder.GetString1159()+OverlayOffset.ToString(),
-                StringDecoder.GetString1160()+DebugDirectoryEntry0_SizeOfData.ToString(), StringDecoder.GetString1161()+HasDynamicBase.ToString(), StringDecoder.GetString1162()+NXBit.ToString(), StringDecoder.GetString1163()+string.Format(StringDecoder.GetString1144(), Sec1_Characteristics), StringDecoder.GetString1164()+string.Format(StringDecoder.GetString1144(), Sec2_Characteristics), StringDecoder.GetString1165()+string.Format(StringDecoder.GetString1144(), Sec3_Characteristics),
-                StringDecoder.GetString1166()+string.Format(StringDecoder.GetString1144(), Sec4_Characteristics), StringDecoder.GetString1167()+string.Format(StringDecoder.GetString1144(), Sec5_Characteristics), StringDecoder.GetString1168()+string.Format(StringDecoder.GetString1144(), Sec6_Characteristics), StringDecoder.GetString1169()+string.Format(StringDecoder.GetString1144(), Sec7_Characteristics), StringDecoder.GetString1170()+string.Format(StringDecoder.GetString1144(), Sec8_Characteristics),
-                StringDecoder.GetString1171()+string.Format(StringDecoder.GetString1144(), Sec9_Characteristics), StringDecoder.GetString1172()+string.Format(StringDecoder.GetString1144(), Sec10_Characteristics), StringDecoder.GetString1173()+string.Format(StringDecoder.GetString1144(), Sec11_Characteristics), StringDecoder.GetString1174()+S_OH_Debug_Size.ToString(),
-                StringDecoder.GetString1175()+string.Format(StringDecoder.GetString1144(), DebugDirectoryEntry0_Type), StringDecoder.GetString1176()+string.Format(StringDecoder.GetString1144(), S_OH_ep), StringDecoder.GetString1177()+string.Format(StringDecoder.GetString1178(), S_OH_dllcharacteristics), StringDecoder.GetString1179()+S_OH_ImportTable_Size.ToString(),
-                StringDecoder.GetString1180()+ResourcesName, StringDecoder.GetString1181()+string.Format(StringDecoder.GetString1144(), S_OH_Debug_RVA), StringDecoder.GetString1182()+S_OH_CertificateTable_Size.ToString(), StringDecoder.GetString1183()+Sec1_VirtualSize.ToString(), StringDecoder.GetString1184()+Sec1_SizeOfRawData.ToString(), StringDecoder.GetString1185()+Sec2_VirtualSize.ToString(), StringDecoder.GetString1186()+Sec2_SizeOfRawData.ToString(),
-                StringDecoder.GetString1187()+Sec3_VirtualSize.ToString(), StringDecoder.GetString1188()+Sec3_SizeOfRawData.ToString(), StringDecoder.GetString1189()+Sec4_VirtualSize.ToString(), StringDecoder.GetString1190()+Sec4_SizeOfRawData.ToString(), StringDecoder.GetString1191()+string.Format(StringDecoder.GetString1144(), S_OH_ImportTable_RVA), StringDecoder.GetString1192()+Sec5_VirtualSize.ToString(), StringDecoder.GetString1193()+Sec5_SizeOfRawData.ToString(),
-                StringDecoder.GetString1194()+Sec6_VirtualSize.ToString(), StringDecoder.GetString1195()+Sec6_SizeOfRawData.ToString(), StringDecoder.GetString1196()+SecurityExists.ToString(), StringDecoder.GetString1197()+Sec7_VirtualSize.ToString(), StringDecoder.GetString1198()+Sec7_SizeOfRawData.ToString(), StringDecoder.GetString1199()+Sec8_VirtualSize.ToString(), StringDecoder.GetString1200()+Sec8_SizeOfRawData.ToString(),
-                StringDecoder.GetString1201()+Sec9_VirtualSize.ToString(), StringDecoder.GetString1202()+Sec9_SizeOfRawData.ToString(), StringDecoder.GetString1203()+Sec10_VirtualSize.ToString(), StringDecoder.GetString1204()+Sec10_SizeOfRawData.ToString(), StringDecoder.GetString1205()+Sec11_VirtualSize.ToString(), StringDecoder.GetString1206()+Sec11_SizeOfRawData.ToString(), StringDecoder.GetString1207()+S_OH_ResourceTable_Size.ToString(),
-                StringDecoder.GetString1208()+FormatTimeStamp(S_Header_TimeDateStamp), StringDecoder.GetString1209()+size.ToString(), StringDecoder.GetString1210()+S_OH_TLSTable_Size.ToString(), StringDecoder.GetString1211()+Size.ToString(), StringDecoder.GetString1212()+S_Header_NumberOfSections.ToString(), StringDecoder.GetString1213()+S_OH_ExceptionTable_Size.ToString(),
-                StringDecoder.GetString1214()+S_OH_BaseRelocationTable_Size.ToString(), StringDecoder.GetString1215()+S_OH_ExportTable_Size.ToString(), StringDecoder.GetString1216()+ExportedFunctionsCount.ToString(), StringDecoder.GetString1217()+string.Format(StringDecoder.GetString1144(), S_OH_ResourceTable_RVA), StringDecoder.GetString1218()+string.Format(StringDecoder.GetString1144(), S_OH_ExportTable_RVA),
-                StringDecoder.GetString1219()+string.Format(StringDecoder.GetString1144(), S_OH_TLSTable_RVA), StringDecoder.GetString1220()+string.Format(StringDecoder.GetString1178(), S_Header_Characteristics), StringDecoder.GetString1221()+Characteristics_IMAGE_FILE_BYTES_REVERSED_HI.ToString(), StringDecoder.GetString1222()+S_OH_size_image.ToString(), StringDecoder.GetString1223()+string.Format(StringDecoder.GetString1144(), GuardFlags),
-                StringDecoder.GetString1224()+S_OH_size_headers.ToString(), StringDecoder.GetString1225()+HighestMetaConfidenceScore.ToString(), StringDecoder.GetString1226()+VersionFileDescription, StringDecoder.GetString1227()+VersionOriginalFilename, StringDecoder.GetString1228()+VersionProductName, StringDecoder.GetString1229()+VersionLegalCopyright, StringDecoder.GetString1230()+VersionLanguage, StringDecoder.GetString1231()+S_OH_CLRRuntimeHeader_Size.ToString(),
-                StringDecoder.GetString1232()+string.Format(StringDecoder.GetString1144(), S_OH_checksum), StringDecoder.GetString1233()+GetSubsystemName(S_OH_subsystem), StringDecoder.GetString1234()+string.Format(StringDecoder.GetString1235(), S_OH_image_base), StringDecoder.GetString1236()+S_OH_img_ver_major.ToString(), StringDecoder.GetString1237()+S_OH_img_ver_minor.ToString(), StringDecoder.GetString1238()+S_OH_major_linker_ver.ToString(),
-                StringDecoder.GetString1239()+S_OH_minor_linker_ver.ToString(), StringDecoder.GetString515(), StringDecoder.GetString1240(), StringDecoder.GetString515()});
+                StringDecoder.LookupString1150()+Sec4_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1151()+Sec5_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1152()+Sec6_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1153()+Sec7_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1154()+Sec8_Entropy.ToString(StringDecoder.GetString1140()),
+                StringDecoder.LookupString1155()+Sec9_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1156()+Sec10_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1157()+Sec11_Entropy.ToString(StringDecoder.GetString1140()), StringDecoder.LookupString1158()+FreeSpace.ToString(), StringDecoder.LookupString1159()+OverlayOffset.ToString(),
+                StringDecoder.LookupString1160()+DebugDirectoryEntry0_SizeOfData.ToString(), StringDecoder.LookupString1161()+HasDynamicBase.ToString(), StringDecoder.LookupString1162()+NXBit.ToString(), StringDecoder.LookupString1163()+string.Format(StringDecoder.GetString1144(), Sec1_Characteristics), StringDecoder.LookupString1164()+string.Format(StringDecoder.GetString1144(), Sec2_Characteristics), StringDecoder.LookupString1165()+string.Format(StringDecoder.GetString1144(), Sec3_Characteristics),
+                StringDecoder.LookupString1166()+string.Format(StringDecoder.GetString1144(), Sec4_Characteristics), StringDecoder.LookupString1167()+string.Format(StringDecoder.GetString1144(), Sec5_Characteristics), StringDecoder.LookupString1168()+string.Format(StringDecoder.GetString1144(), Sec6_Characteristics), StringDecoder.LookupString1169()+string.Format(StringDecoder.GetString1144(), Sec7_Characteristics), StringDecoder.LookupString1170()+string.Format(StringDecoder.GetString1144(), Sec8_Characteristics),
+                StringDecoder.LookupString1171()+string.Format(StringDecoder.GetString1144(), Sec9_Characteristics), StringDecoder.LookupString1172()+string.Format(StringDecoder.GetString1144(), Sec10_Characteristics), StringDecoder.LookupString1173()+string.Format(StringDecoder.GetString1144(), Sec11_Characteristics), StringDecoder.LookupString1174()+S_OH_Debug_Size.ToString(),
+                StringDecoder.LookupString1175()+string.Format(StringDecoder.GetString1144(), DebugDirectoryEntry0_Type), StringDecoder.LookupString1176()+string.Format(StringDecoder.GetString1144(), S_OH_ep), StringDecoder.LookupString1177()+string.Format(StringDecoder.LookupString1178(), S_OH_dllcharacteristics), StringDecoder.LookupString1179()+S_OH_ImportTable_Size.ToString(),
+                StringDecoder.LookupString1180()+ResourcesName, StringDecoder.LookupString1181()+string.Format(StringDecoder.GetString1144(), S_OH_Debug_RVA), StringDecoder.LookupString1182()+S_OH_CertificateTable_Size.ToString(), StringDecoder.LookupString1183()+Sec1_VirtualSize.ToString(), StringDecoder.LookupString1184()+Sec1_SizeOfRawData.ToString(), StringDecoder.LookupString1185()+Sec2_VirtualSize.ToString(), StringDecoder.LookupString1186()+Sec2_SizeOfRawData.ToString(),
+                StringDecoder.LookupString1187()+Sec3_VirtualSize.ToString(), StringDecoder.LookupString1188()+Sec3_SizeOfRawData.ToString(), StringDecoder.LookupString1189()+Sec4_VirtualSize.ToString(), StringDecoder.LookupString1190()+Sec4_SizeOfRawData.ToString(), StringDecoder.LookupString1191()+string.Format(StringDecoder.GetString1144(), S_OH_ImportTable_RVA), StringDecoder.LookupString1192()+Sec5_VirtualSize.ToString(), StringDecoder.LookupString1193()+Sec5_SizeOfRawData.ToString(),
+                StringDecoder.LookupString1194()+Sec6_VirtualSize.ToString(), StringDecoder.LookupString1195()+Sec6_SizeOfRawData.ToString(), StringDecoder.LookupString1196()+SecurityExists.ToString(), StringDecoder.LookupString1197()+Sec7_VirtualSize.ToString(), StringDecoder.LookupString1198()+Sec7_SizeOfRawData.ToString(), StringDecoder.LookupString1199()+Sec8_VirtualSize.ToString(), StringDecoder.LookupString1200()+Sec8_SizeOfRawData.ToString(),
+                StringDecoder.LookupString1201()+Sec9_VirtualSize.ToString(), StringDecoder.LookupString1202()+Sec9_SizeOfRawData.ToString(), StringDecoder.LookupString1203()+Sec10_VirtualSize.ToString(), StringDecoder.LookupString1204()+Sec10_SizeOfRawData.ToString(), StringDecoder.LookupString1205()+Sec11_VirtualSize.ToString(), StringDecoder.LookupString1206()+Sec11_SizeOfRawData.ToString(), StringDecoder.LookupString1207()+S_OH_ResourceTable_Size.ToString(),
+                StringDecoder.LookupString1208()+FormatTimeStamp(S_Header_TimeDateStamp), StringDecoder.LookupString1209()+size.ToString(), StringDecoder.LookupString1210()+S_OH_TLSTable_Size.ToString(), StringDecoder.LookupString1211()+Size.ToString(), StringDecoder.LookupString1212()+S_Header_NumberOfSections.ToString(), StringDecoder.LookupString1213()+S_OH_ExceptionTable_Size.ToString(),
+                StringDecoder.LookupString1214()+S_OH_BaseRelocationTable_Size.ToString(), StringDecoder.LookupString1215()+S_OH_ExportTable_Size.ToString(), StringDecoder.LookupString1216()+ExportedFunctionsCount.ToString(), StringDecoder.LookupString1217()+string.Format(StringDecoder.GetString1144(), S_OH_ResourceTable_RVA), StringDecoder.LookupString1218()+string.Format(StringDecoder.GetString1144(), S_OH_ExportTable_RVA),
+                StringDecoder.LookupString1219()+string.Format(StringDecoder.GetString1144(), S_OH_TLSTable_RVA), StringDecoder.LookupString1220()+string.Format(StringDecoder.LookupString1178(), S_Header_Characteristics), StringDecoder.LookupString1221()+Characteristics_IMAGE_FILE_BYTES_REVERSED_HI.ToString(), StringDecoder.LookupString1222()+S_OH_size_image.ToString(), StringDecoder.LookupString1223()+string.Format(StringDecoder.GetString1144(), GuardFlags),
+                StringDecoder.LookupString1224()+S_OH_size_headers.ToString(), StringDecoder.LookupString1225()+HighestMetaConfidenceScore.ToString(), StringDecoder.LookupString1226()+VersionFileDescription, StringDecoder.LookupString1227()+VersionOriginalFilename, StringDecoder.LookupString1228()+VersionProductName, StringDecoder.LookupString1229()+VersionLegalCopyright, StringDecoder.LookupString1230()+VersionLanguage, StringDecoder.LookupString1231()+S_OH_CLRRuntimeHeader_Size.ToString(),
+                StringDecoder.LookupString1232()+string.Format(StringDecoder.GetString1144(), S_OH_checksum), StringDecoder.LookupString1233()+GetSubsystemName(S_OH_subsystem), StringDecoder.LookupString1234()+string.Format(StringDecoder.LookupString1235(), S_OH_image_base), StringDecoder.LookupString1236()+S_OH_img_ver_major.ToString(), StringDecoder.LookupString1237()+S_OH_img_ver_minor.ToString(), StringDecoder.LookupString1238()+S_OH_major_linker_ver.ToString(),
+                StringDecoder.LookupString1239()+S_OH_minor_linker_ver.ToString(), StringDecoder.GetString515(), StringDecoder.LookupString1240(), StringDecoder.GetString515()});
 
             // Records the count at this point so the code can tell whether any suspicious import
             // lines followed.
@@ -930,21 +930,21 @@ namespace App.Alerts
 
             // A placeholder line is added when neither source contributed anything, so the section
             // is never empty.
-            if (records.Count == Export_PE_records_count) { records.Add(StringDecoder.GetString1241()); }
+            if (records.Count == Export_PE_records_count) { records.Add(StringDecoder.LookupString1241()); }
 
-            records.Add(StringDecoder.GetString515()); records.Add(StringDecoder.GetString1242()); records.Add(StringDecoder.GetString515());
+            records.Add(StringDecoder.GetString515()); records.Add(StringDecoder.LookupString1242()); records.Add(StringDecoder.GetString515());
 
             if (ExportedFunctionsSigsFound.Count > 0)
             {
                 foreach (string exportName in ExportedFunctionsSigsFound) { records.Add(exportName); }
             }
-            else { records.Add(StringDecoder.GetString1243()); }
+            else { records.Add(StringDecoder.LookupString1243()); }
 
             records.Add(StringDecoder.GetString515());
 
             if (returnStrings > 0)
             {
-                records.Add(StringDecoder.GetString1244()); records.Add(StringDecoder.GetString515());
+                records.Add(StringDecoder.LookupString1244()); records.Add(StringDecoder.GetString515());
                 // A value of 1 keeps up to 100 distinct strings and 2 keeps up to 500. Any other
                 // positive value prints only the heading.
                 if (returnStrings == 1) { records.AddRange(SelectDistinct(AllImportPaths, 100, 5)); }
@@ -1089,9 +1089,9 @@ namespace App.Alerts
                 foreach (IMAGE_RESOURCE_DIRECTORY_ENTRY entry in rsrcSectStruct.DirectoryEntries)
                 {
                     // Returns at the first match, so later entries of the same type are ignored.
-                    if (((entry.IsIdEntry) && (Utility.ResolveResourceId(entry.ID).Equals(StringDecoder.GetString1245())))) { return ParseResourceEntry(entry, getData); }
+                    if (((entry.IsIdEntry) && (Utility.ResolveResourceId(entry.ID).Equals(StringDecoder.LookupString1245())))) { return ParseResourceEntry(entry, getData); }
                 }
-                return StringDecoder.GetString1246();
+                return StringDecoder.LookupString1246();
             }
             else { return StringDecoder.GetString1130(); }
         }
@@ -1103,7 +1103,7 @@ namespace App.Alerts
         /// </summary>
         private string ParseResourceEntry(IMAGE_RESOURCE_DIRECTORY_ENTRY entry, PeFile getData)
         {
-            string resIcon = StringDecoder.GetString1247();
+            string resIcon = StringDecoder.LookupString1247();
            
             if (entry.ResourceDirectory.DirectoryEntries != null)
             {
@@ -1124,7 +1124,7 @@ namespace App.Alerts
                                 e1.ResourceDataEntry.OffsetToData,
                                 getData.ImageSectionHeaders);
 
-                            if (rawOffset == null) { return StringDecoder.GetString1248(); }
+                            if (rawOffset == null) { return StringDecoder.LookupString1248(); }
 
                             // Allocates exactly Size1 bytes. A bad offset or size ends up in the
                             // catch below and gives the failure label.
@@ -1133,33 +1133,33 @@ namespace App.Alerts
                         }
                         catch
                         {
-                            return StringDecoder.GetString1248();
+                            return StringDecoder.LookupString1248();
                         }
 
                         // Decodes the data as UTF-8 whatever its real encoding is. Only substring
                         // counts are taken from it afterward.
                         string resource = Encoding.UTF8.GetString(sectionDataDump);
 
-                        if (resource.Contains(StringDecoder.GetString1249()))
+                        if (resource.Contains(StringDecoder.LookupString1249()))
                         {
-                            resIcon = StringDecoder.GetString1250();
-                            string chkDisk01 = StringDecoder.GetString1251();
+                            resIcon = StringDecoder.LookupString1250();
+                            string chkDisk01 = StringDecoder.LookupString1251();
                             // Counts occurrences of a marker by the length it loses when every
                             // copy is removed. For example, in "abab" the marker "ab" removes 4
                             // characters, and 4 / 2 = 2.
                             int chkDisk01_Num1 = (int)(((double)(resource.Length - resource.Replace(chkDisk01, string.Empty).Length) / chkDisk01.Length));
-                            string chkDisk02 = StringDecoder.GetString1250();
+                            string chkDisk02 = StringDecoder.LookupString1250();
                             int chkDisk02_Num1 = (int)(((double)(resource.Length - resource.Replace(chkDisk02, string.Empty).Length) / chkDisk02.Length));
-                            string chkDisk03 = StringDecoder.GetString1252();
+                            string chkDisk03 = StringDecoder.LookupString1252();
                             int chkDisk03_Num1 = (int)(((double)(resource.Length - resource.Replace(chkDisk03, string.Empty).Length) / chkDisk03.Length));
 
                             // The order matters. The third marker wins over the second only when
                             // it occurs more often, and the first then overrides both when it
                             // exceeds the second.
-                            if (chkDisk03_Num1 > chkDisk02_Num1) { resIcon = StringDecoder.GetString1252(); }
-                            if (chkDisk01_Num1 > chkDisk02_Num1) { resIcon = StringDecoder.GetString1251(); }
+                            if (chkDisk03_Num1 > chkDisk02_Num1) { resIcon = StringDecoder.LookupString1252(); }
+                            if (chkDisk01_Num1 > chkDisk02_Num1) { resIcon = StringDecoder.LookupString1251(); }
                         }
-                        else { resIcon = StringDecoder.GetString1253(); }
+                        else { resIcon = StringDecoder.LookupString1253(); }
 
                         return resIcon;
                     }
@@ -1209,7 +1209,7 @@ namespace App.Alerts
                     DateTimeOffset unixDate = DateTimeOffset.FromUnixTimeSeconds((long)timeDateStamp);
                     return unixDate.ToString(StringDecoder.GetString5());
                 }
-                catch { return StringDecoder.GetString1254(); }
+                catch { return StringDecoder.LookupString1254(); }
         }
 
         private short Clamp(short num) { if (num > 32767) { PeStructErrors++; return 32767; } else { return num; } }
@@ -1227,20 +1227,20 @@ namespace App.Alerts
         {
             switch (subsystem)
             {
-                case (0): return StringDecoder.GetString1255();
-                case (1): return StringDecoder.GetString1256();
-                case (2): return StringDecoder.GetString1257();
-                case (3): return StringDecoder.GetString1258();
-                case (5): return StringDecoder.GetString1259();
-                case (7): return StringDecoder.GetString1260();
-                case (9): return StringDecoder.GetString1261();
-                case (10): return StringDecoder.GetString1262();
-                case (11): return StringDecoder.GetString1263();
-                case (12): return StringDecoder.GetString1264();
-                case (13): return StringDecoder.GetString1265();
-                case (14): return StringDecoder.GetString1266();
-                case (16): return StringDecoder.GetString1267();
-                default: return StringDecoder.GetString1255();
+                case (0): return StringDecoder.LookupString1255();
+                case (1): return StringDecoder.LookupString1256();
+                case (2): return StringDecoder.LookupString1257();
+                case (3): return StringDecoder.LookupString1258();
+                case (5): return StringDecoder.LookupString1259();
+                case (7): return StringDecoder.LookupString1260();
+                case (9): return StringDecoder.LookupString1261();
+                case (10): return StringDecoder.LookupString1262();
+                case (11): return StringDecoder.LookupString1263();
+                case (12): return StringDecoder.LookupString1264();
+                case (13): return StringDecoder.LookupString1265();
+                case (14): return StringDecoder.LookupString1266();
+                case (16): return StringDecoder.LookupString1267();
+                default: return StringDecoder.LookupString1255();
             }
         }
 

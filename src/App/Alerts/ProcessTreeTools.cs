@@ -75,7 +75,7 @@ static class ProcessTreeTools
 	internal static void SuspendProcessTree(int processId)
 	{
 		// Never suspends this process. Doing so would freeze the monitor itself.
-		if (processId == Environment.ProcessId)
+		if (processId == Process.GetCurrentProcess().Id)
 		{
 			return;
 		}
@@ -130,7 +130,7 @@ static class ProcessTreeTools
 			{
 				pending.Enqueue(childId);
 				// Skips this process even when it shows up as a descendant.
-				if (childId != Environment.ProcessId && suspended.Add(childId))
+				if (childId != Process.GetCurrentProcess().Id && suspended.Add(childId))
 				{
 					TrySuspendProcess(childId);
 				}
@@ -284,7 +284,7 @@ static class ProcessTreeTools
 			return;
 		}
 
-		if (processId != Environment.ProcessId)
+		if (processId != Process.GetCurrentProcess().Id)
 		{
 			TryResumeProcess(processId);
 		}
@@ -319,7 +319,7 @@ static class ProcessTreeTools
 			}
 		}
 
-		if (processId == Environment.ProcessId)
+		if (processId == Process.GetCurrentProcess().Id)
 		{
 			return;
 		}

@@ -75,7 +75,7 @@ namespace App.Alerts
             if (FileClassifier.NeutralThreshold < 2500)
             {
                 // Below 2500 no engine runs; the result is marked with Stage -2500 and method -1.
-                notifyCallback?.Invoke(GetString1392());
+                notifyCallback?.Invoke(LookupString1392());
 
                 // Return immediately
                 ScanResult timeoutResult = new ScanResult
@@ -85,10 +85,10 @@ namespace App.Alerts
                     Stage = -2500,
                     Verdict = GetString330(),
                     Score = 0,
-                    Family = GetString1393(),
+                    Family = LookupString1393(),
                     Details = details ?? GetString330(),
                     IsDetected = false,
-                    RawOutput = GetString1394()
+                    RawOutput = LookupString1394()
                 };
 
                 return (timeoutResult, -1);
@@ -113,22 +113,22 @@ namespace App.Alerts
                     // 1 and 2 do not run.
                     if (Math.Abs(firstResult.Score) >= threshold)
                     {
-                        notifyCallback?.Invoke($"{GetString1395()}{firstResult.Verdict}{GetString1396()}{firstResult.Score}{GetString1397()}");
+                        notifyCallback?.Invoke($"{LookupString1395()}{firstResult.Verdict}{LookupString1396()}{firstResult.Score}{LookupString1397()}");
                         SaveResult(firstResult, mode, detectionDetailsList, filePath, key, lookupKey, fileSize, label, useCache);
                         return (firstResult, 0);
                     }
 
-                    notifyCallback?.Invoke($"{GetString1399()}{firstResult.Score}{GetString1400()}{firstResult.Verdict}{GetString1401()}{threshold}{GetString1402()}");
+                    notifyCallback?.Invoke($"{LookupString1399()}{firstResult.Score}{LookupString1400()}{firstResult.Verdict}{LookupString1401()}{threshold}{LookupString1402()}");
                 }
                 else
                 {
-                    notifyCallback?.Invoke(GetString1403());
+                    notifyCallback?.Invoke(LookupString1403());
                 }
             }
             catch (Exception ex)
             {
                 hasProcessingErrors = true;
-                notifyCallback?.Invoke(string.Concat(GetString1404(), ex.Message, GetString1405()));
+                notifyCallback?.Invoke(string.Concat(LookupString1404(), ex.Message, LookupString1405()));
             }
 
             ScanResult selectedResult = firstResult;
@@ -154,7 +154,7 @@ namespace App.Alerts
 
                     if (Math.Abs(secondResult.Score) >= threshold)
                     {
-                        notifyCallback?.Invoke($"{GetString1395()}{secondResult.Verdict}{GetString1396()}{secondResult.Score}{GetString1406()}");
+                        notifyCallback?.Invoke($"{LookupString1395()}{secondResult.Verdict}{LookupString1396()}{secondResult.Score}{LookupString1406()}");
 
                         // A detection is saved only when no earlier engine threw; the result is
                         // still returned either way.
@@ -164,23 +164,23 @@ namespace App.Alerts
                         }
                         else
                         {
-                            notifyCallback?.Invoke(GetString1398());
+                            notifyCallback?.Invoke(LookupString1398());
                         }
 
                         return (secondResult, 1);
                     }
 
-                    notifyCallback?.Invoke($"{GetString1407()}{secondResult.Score}{GetString1400()}{secondResult.Verdict}{GetString1401()}{threshold}{GetString1408()}");
+                    notifyCallback?.Invoke($"{LookupString1407()}{secondResult.Score}{LookupString1400()}{secondResult.Verdict}{LookupString1401()}{threshold}{LookupString1408()}");
                 }
                 else
                 {
-                    notifyCallback?.Invoke(GetString1409());
+                    notifyCallback?.Invoke(LookupString1409());
                 }
             }
             catch (Exception ex)
             {
                 hasProcessingErrors = true;
-                notifyCallback?.Invoke(string.Concat(GetString1410(), ex.Message, GetString1411()));
+                notifyCallback?.Invoke(string.Concat(LookupString1410(), ex.Message, LookupString1411()));
             }
 
             ScanResult thirdResult = null;
@@ -226,46 +226,46 @@ namespace App.Alerts
                     selectedResult = allWithBestConfidence.First().Result;
                     methodUsed = allWithBestConfidence.First().Method;
 
-                    notifyCallback?.Invoke($"{GetString1412()}{thirdResult.Score}{GetString1400()}{thirdResult.Verdict}{GetString1413()}{selectedResult.Verdict}{GetString1396()}{selectedResult.Score}{GetString1414()}{methodUsed}{GetString1415()}");
+                    notifyCallback?.Invoke($"{LookupString1412()}{thirdResult.Score}{LookupString1400()}{thirdResult.Verdict}{LookupString1413()}{selectedResult.Verdict}{LookupString1396()}{selectedResult.Score}{LookupString1414()}{methodUsed}{LookupString1415()}");
                 }
                 else if (secondResult?.IsDetected ?? false)
                 {
                     selectedResult = secondResult;
                     methodUsed = 1;
-                    notifyCallback?.Invoke($"{GetString1416()}{selectedResult.Verdict}{GetString1396()}{selectedResult.Score}{GetString1414()}{methodUsed}{GetString1417()}");
+                    notifyCallback?.Invoke($"{LookupString1416()}{selectedResult.Verdict}{LookupString1396()}{selectedResult.Score}{LookupString1414()}{methodUsed}{LookupString1417()}");
                 }
                 else if (firstResult?.IsDetected ?? false)
                 {
                     selectedResult = firstResult;
                     methodUsed = 0;
-                    notifyCallback?.Invoke($"{GetString1416()}{selectedResult.Verdict}{GetString1396()}{selectedResult.Score}{GetString1414()}{methodUsed}{GetString1417()}");
+                    notifyCallback?.Invoke($"{LookupString1416()}{selectedResult.Verdict}{LookupString1396()}{selectedResult.Score}{LookupString1414()}{methodUsed}{LookupString1417()}");
                 }
                 else
                 {
-                    notifyCallback?.Invoke(GetString1418());
+                    notifyCallback?.Invoke(LookupString1418());
                 }
             }
             catch (Exception ex)
             {
                 hasProcessingErrors = true;
-                notifyCallback?.Invoke(string.Concat(GetString1419(), ex.Message, GetString1417()));
+                notifyCallback?.Invoke(string.Concat(LookupString1419(), ex.Message, LookupString1417()));
 
                 // If engine 2 throws, the fallback order is engine 1, then engine 0.
                 if (secondResult?.IsDetected ?? false)
                 {
                     selectedResult = secondResult;
                     methodUsed = 1;
-                    notifyCallback?.Invoke($"{GetString1395()}{selectedResult.Verdict}{GetString1396()}{selectedResult.Score}{GetString1414()}{methodUsed}{GetString1420()}");
+                    notifyCallback?.Invoke($"{LookupString1395()}{selectedResult.Verdict}{LookupString1396()}{selectedResult.Score}{LookupString1414()}{methodUsed}{LookupString1420()}");
                 }
                 else if (firstResult?.IsDetected ?? false)
                 {
                     selectedResult = firstResult;
                     methodUsed = 0;
-                    notifyCallback?.Invoke($"{GetString1395()}{selectedResult.Verdict}{GetString1396()}{selectedResult.Score}{GetString1414()}{methodUsed}{GetString1420()}");
+                    notifyCallback?.Invoke($"{LookupString1395()}{selectedResult.Verdict}{LookupString1396()}{selectedResult.Score}{LookupString1414()}{methodUsed}{LookupString1420()}");
                 }
                 else
                 {
-                    notifyCallback?.Invoke(GetString1421());
+                    notifyCallback?.Invoke(LookupString1421());
                 }
             }
 
@@ -281,13 +281,13 @@ namespace App.Alerts
             if (!hasProcessingErrors && selectedResult.IsDetected && isConsistent)
             {
                 SaveResult(selectedResult, mode, detectionDetailsList, filePath, key, lookupKey, fileSize, label, useCache);
-                notifyCallback?.Invoke($"{GetString1422()}{methodUsed}{GetString1417()}");
+                notifyCallback?.Invoke($"{LookupString1422()}{methodUsed}{LookupString1417()}");
             }
             else
             {
                 // Errors take precedence over a missing detection when choosing the reason text.
-                string reason = hasProcessingErrors ? GetString1425() : !selectedResult.IsDetected ? GetString1424() : GetString1423();
-                notifyCallback?.Invoke(string.Concat(GetString1426(), reason, GetString1417()));
+                string reason = hasProcessingErrors ? LookupString1425() : !selectedResult.IsDetected ? LookupString1424() : LookupString1423();
+                notifyCallback?.Invoke(string.Concat(LookupString1426(), reason, LookupString1417()));
             }
 
             return (selectedResult, methodUsed);
@@ -338,13 +338,13 @@ namespace App.Alerts
             // Check if file still exists
             if (!File.Exists(filePath))
             {
-                DetectionInfo.RawOutput = GetString1365();
+                DetectionInfo.RawOutput = LookupString1365();
                 return DetectionInfo;
             }
 
             if (!FileClassifier.ValidationEnabled)
             {
-                DetectionInfo.RawOutput = GetString1366();
+                DetectionInfo.RawOutput = LookupString1366();
                 return DetectionInfo;
             }
 
@@ -356,13 +356,13 @@ namespace App.Alerts
             // Validate file size
             if (fileSize == 0)
             {
-                DetectionInfo.RawOutput = GetString1367();
+                DetectionInfo.RawOutput = LookupString1367();
                 return DetectionInfo;
             }
 
             if (fileSize > FileClassifier.MaxFileSizeBytes)
             {
-                DetectionInfo.RawOutput = GetString1368();
+                DetectionInfo.RawOutput = LookupString1368();
                 return DetectionInfo;
             }
 
@@ -377,9 +377,9 @@ namespace App.Alerts
                 if (storedValue != 0)
                 {
                     var stored = SqlDataAccess.LoadPageTexts(token, key, fileSize);
-                    DetectionInfo.Verdict = storedValue > 0 ? GetString1370() : GetString1369();
+                    DetectionInfo.Verdict = storedValue > 0 ? LookupString1370() : LookupString1369();
                     DetectionInfo.Score = Math.Abs(storedValue);
-                    DetectionInfo.Family = stored.Item3 ?? GetString1371();
+                    DetectionInfo.Family = stored.Item3 ?? LookupString1371();
                     DetectionInfo.Details = details;
                     DetectionInfo.ThreatName = !string.IsNullOrEmpty(stored.Item1) ? stored.Item1 : DBNull.Value;
                     DetectionInfo.Signature = !string.IsNullOrEmpty(stored.Item2) ? stored.Item2 : DBNull.Value;
@@ -396,9 +396,9 @@ namespace App.Alerts
                     // A cached method of -1 means no cached verdict, so the engine still runs.
                     if (fileExt.Equals(GetString153()) && wlcResult.Method != -1)
                     {
-                        DetectionInfo.Verdict = wlcResult.Method == 1 ? GetString1370() : GetString1369();
+                        DetectionInfo.Verdict = wlcResult.Method == 1 ? LookupString1370() : LookupString1369();
                         DetectionInfo.Score = 95;
-                        DetectionInfo.Family = $"{GetString1372()}{processName}{GetString1373()}{DetectionInfo.Verdict}{GetString32()}";
+                        DetectionInfo.Family = $"{LookupString1372()}{processName}{LookupString1373()}{DetectionInfo.Verdict}{GetString32()}";
                         // The fixed score of 95 is signed the same way Stage is signed elsewhere.
                         DetectionInfo.Stage = wlcResult.Method == 1 ? 95 : -95;
                         DetectionInfo.IsDetected = true;
@@ -415,9 +415,9 @@ namespace App.Alerts
                 if (storedValue != 0)
                 {
                     var stored = SqlDataAccess.LoadTextsByKey(token, lookupKey);
-                    DetectionInfo.Verdict = storedValue > 0 ? GetString1370() : GetString1369();
+                    DetectionInfo.Verdict = storedValue > 0 ? LookupString1370() : LookupString1369();
                     DetectionInfo.Score = Math.Abs(storedValue);
-                    DetectionInfo.Family = stored.Item3 ?? GetString1371();
+                    DetectionInfo.Family = stored.Item3 ?? LookupString1371();
                     DetectionInfo.Details = details;
                     DetectionInfo.ThreatName = !string.IsNullOrEmpty(stored.Item1) ? stored.Item1 : DBNull.Value;
                     DetectionInfo.Signature = !string.IsNullOrEmpty(stored.Item2) ? stored.Item2 : DBNull.Value;
@@ -431,11 +431,11 @@ namespace App.Alerts
             {
                 DetectionInfo.Lines.AddRange(new List<string>
                 {
-                    GetString1374(),
+                    LookupString1374(),
                     GetString515(),
-                    GetString1375() + processPath,
-                    GetString1376() + label,
-                    GetString1377() + lookupKey,
+                    LookupString1375() + processPath,
+                    LookupString1376() + label,
+                    LookupString1377() + lookupKey,
                     GetString515()
                 });
             }
@@ -445,7 +445,7 @@ namespace App.Alerts
                 // has the GetString91 extension. A non-PE file always stops here.
                 if (!PeFile.IsPEFile(filePath) || !DllChecker.IsSupportedDllFile(filePath) && !fileExt.Equals(GetString91()))
                 {
-                    DetectionInfo.RawOutput = GetString1378();
+                    DetectionInfo.RawOutput = LookupString1378();
                     return DetectionInfo;
                 }
 
@@ -466,21 +466,21 @@ namespace App.Alerts
                     GetString1133(),
                     GetString515(),
                     GetString1134() + processPath,
-                    GetString1379() + fileExt,
+                    LookupString1379() + fileExt,
                     GetString1136() + key,
                     $"{GetString1137()}{fileSize}",
                     GetString515(),
-                    GetString1380(),
+                    LookupString1380(),
                     GetString515(),
                     reducedContent,
                     GetString515(),
-                    GetString1381(),
+                    LookupString1381(),
                     GetString515()
                 });
             }
             else
             {
-                DetectionInfo.RawOutput = GetString1382();
+                DetectionInfo.RawOutput = LookupString1382();
                 return DetectionInfo;
             }
 
@@ -496,24 +496,24 @@ namespace App.Alerts
                             // lines.
                             if (DetectionInfo.Kind == 1)
                             {
-                                DetectionInfo.Lines.Add(GetString1383());
+                                DetectionInfo.Lines.Add(LookupString1383());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1384());
+                                DetectionInfo.Lines.Add(LookupString1384());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1385());
+                                DetectionInfo.Lines.Add(LookupString1385());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1386());
+                                DetectionInfo.Lines.Add(LookupString1386());
                                 DetectionInfo.Lines.Add(GetString515());
                             }
                             else if (DetectionInfo.Kind == 0)
                             {
-                                DetectionInfo.Lines.Add(GetString1383());
+                                DetectionInfo.Lines.Add(LookupString1383());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1384());
+                                DetectionInfo.Lines.Add(LookupString1384());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1385());
+                                DetectionInfo.Lines.Add(LookupString1385());
                                 DetectionInfo.Lines.Add(GetString515());
-                                DetectionInfo.Lines.Add(GetString1387());
+                                DetectionInfo.Lines.Add(LookupString1387());
                                 DetectionInfo.Lines.Add(GetString515());
                             }
                         }
@@ -525,17 +525,17 @@ namespace App.Alerts
                         // been computed, so this is the same as ||.
                         if (isHidden | isVersioned)
                         {
-                            DetectionInfo.Lines.Add(GetString1388());
+                            DetectionInfo.Lines.Add(LookupString1388());
                             DetectionInfo.Lines.Add(GetString515());
 
                             if (isHidden)
                             {
-                                DetectionInfo.Lines.Add(GetString1389());
+                                DetectionInfo.Lines.Add(LookupString1389());
                             }
 
                             if (isVersioned)
                             {
-                                DetectionInfo.Lines.Add(GetString1390());
+                                DetectionInfo.Lines.Add(LookupString1390());
                             }
 
                             DetectionInfo.Lines.Add(GetString515());
@@ -574,7 +574,7 @@ namespace App.Alerts
             {
                 // On an exception, fields set before the failure are kept and IsDetected stays
                 // false.
-                DetectionInfo.RawOutput = GetString1391() + ex.Message;
+                DetectionInfo.RawOutput = LookupString1391() + ex.Message;
             }
 
             return DetectionInfo;
@@ -646,7 +646,7 @@ namespace App.Alerts
                     Extension = extension,
                     Messages = new List<ChatMessage>
                     {
-                        new ChatMessage { Role = GetString1427(), Content = content }
+                        new ChatMessage { Role = LookupString1427(), Content = content }
                     },
                     Temperature = 0d,
                     MaxTokens = 8192
@@ -658,10 +658,10 @@ namespace App.Alerts
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine(GetString1428() + ex.Message);
+                    Console.WriteLine(LookupString1428() + ex.Message);
                     // Failures return fixed text instead of throwing, so the parser then sees no
                     // match and reports a score of 0.
-                    return GetString1364();
+                    return LookupString1364();
                 }
             }
         }
@@ -741,7 +741,7 @@ namespace App.Alerts
 
                 // A '|'-separated record: field 0 goes to h, 1 to a, 3 to b and 5 to e. Missing
                 // fields stay empty.
-                string[] parts = string.IsNullOrEmpty(hash) ? Array.Empty<string>() : hash.Split('|', StringSplitOptions.None);
+                string[] parts = string.IsNullOrEmpty(hash) ? Array.Empty<string>() : hash.Split(new[] { '|' }, StringSplitOptions.None);
 
                 if (parts.Length != 0)
                 {

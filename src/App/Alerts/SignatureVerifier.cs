@@ -165,7 +165,7 @@ namespace App.Alerts
         private const string MICROSOFT_PUBLISHER = "Microsoft";
         #endregion
 
-        [MethodImpl(MethodImplOptions.AggressiveOptimization)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static bool IsMicrosoftSigned(string filePath, bool allowRevoke = false)
         {
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
@@ -182,7 +182,7 @@ namespace App.Alerts
 
             var fileInfo = new FileInfo(filePath);
             var fileSize = fileInfo.Length;
-            var asciiPathLower = string.Create(filePath.Length, filePath, static (span, path) => path.AsSpan().ToLowerInvariant(span));
+            var asciiPathLower = filePath.ToLowerInvariant();
             Span<byte> hashBuffer = stackalloc byte[64];
             var hashLength = GetFileHash(filePath, hashBuffer);
             if (hashLength == 0) return false;
@@ -215,7 +215,7 @@ namespace App.Alerts
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveOptimization)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static unsafe bool VerifyFileSignature(string filePath, bool allowRevoke, byte[] fileHash)
         {
             Guid* guidPtr = stackalloc Guid[2];
@@ -278,7 +278,7 @@ namespace App.Alerts
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveOptimization)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static bool TrySignatureFromPath(string signatureFilePath, string fileToCheckPath, byte[] hash, IntPtr hCatAdmin, bool allowRevoke)
         {
             if (hash == null) return false;
@@ -377,7 +377,7 @@ namespace App.Alerts
             return (char)(value < 10 ? '0' + value : 'A' + (value - 10));
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveOptimization)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static bool CheckHVStatus(IntPtr hWVTStateData)
         {
             if (hWVTStateData == IntPtr.Zero) return false;
@@ -418,7 +418,7 @@ namespace App.Alerts
             }
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveOptimization)]
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static int GetFileHash(string filePath, Span<byte> buffer)
         {
             var hFile = CreateFile(filePath, 0x80000000, 1, IntPtr.Zero, 3, 0, IntPtr.Zero);

@@ -41,8 +41,8 @@ namespace App.Alerts
             {
                 using FileStream stream = File.OpenRead(filePath);
                 using SHA256 sha = SHA256.Create();
-                byte[] hashBytes = await sha.ComputeHashAsync(stream);
-                string hash = BitConverter.ToString(hashBytes).Replace(StringDecoder.GetString1337(), StringDecoder.GetString515()).ToUpperInvariant();
+                byte[] hashBytes = await Task.Run(() => sha.ComputeHash(stream));
+                string hash = BitConverter.ToString(hashBytes).Replace(StringDecoder.LookupString1337(), StringDecoder.GetString515()).ToUpperInvariant();
                 CacheHash(filePath, hash);
                 return hash;
             }
@@ -117,12 +117,12 @@ namespace App.Alerts
             {
                 if (report.GetFileName() == null)
                 {
-                    report.SetFileName(StringDecoder.GetString1338());
+                    report.SetFileName(StringDecoder.LookupString1338());
                 }
             }
             else
             {
-                report.SetFileName(StringDecoder.GetString1298());
+                report.SetFileName(StringDecoder.LookupString1298());
                 report.Description = StringDecoder.GetString29();
             }
             // A backslash is taken to mean a full path, and Title is then replaced with the bare
@@ -151,14 +151,14 @@ namespace App.Alerts
                 {
                     if (report.GetProduct() == null)
                     {
-                        report.SetProduct(string.Concat(StringDecoder.GetString1339(), ioException.Message));
+                        report.SetProduct(string.Concat(StringDecoder.LookupString1339(), ioException.Message));
                     }
                 }
                 catch (UnauthorizedAccessException accessException)
                 {
                     if (report.GetProduct() == null)
                     {
-                        report.SetProduct(string.Concat(StringDecoder.GetString1339(), accessException.Message));
+                        report.SetProduct(string.Concat(StringDecoder.LookupString1339(), accessException.Message));
                     }
                 }
             }
@@ -176,24 +176,24 @@ namespace App.Alerts
             {
                 if (sampleCount >= 80)
                 {
-                    tag = StringDecoder.GetString1340();
+                    tag = StringDecoder.LookupString1340();
                 }
                 else if (sampleCount >= 60)
                 {
-                    tag = StringDecoder.GetString1341();
+                    tag = StringDecoder.LookupString1341();
                 }
                 else
                 {
-                    tag = StringDecoder.GetString1342();
+                    tag = StringDecoder.LookupString1342();
                 }
             }
             else if (sampleCount >= 20)
             {
-                tag = StringDecoder.GetString1343();
+                tag = StringDecoder.LookupString1343();
             }
             else
             {
-                tag = StringDecoder.GetString1344();
+                tag = StringDecoder.LookupString1344();
             }
             report.Tag = tag;
         }

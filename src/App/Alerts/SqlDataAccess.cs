@@ -75,7 +75,7 @@ namespace App.Alerts
                                         // integer fields, and each object becomes one Tuple. JSON
                                         // "null" deserializes to null and is turned into an empty
                                         // list.
-                                        item3 = (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(3)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()])).ToList() ?? new List<Tuple<int, int>>();
+                                        item3 = (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(3)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()])).ToList() ?? new List<Tuple<int, int>>();
                                     }
                                     // Only the first row is used; the loop returns on its first
                                     // pass.
@@ -120,7 +120,7 @@ namespace App.Alerts
                         {
                             if (sqlDataReader.Read() && !sqlDataReader.IsDBNull(0))
                             {
-                                return (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(0)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()])).ToList();
+                                return (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(0)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()])).ToList();
                             }
                             return new List<Tuple<int, int>>();
                         }
@@ -156,7 +156,7 @@ namespace App.Alerts
                         {
                             if (sqlDataReader.Read() && !sqlDataReader.IsDBNull(0))
                             {
-                                return (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(0)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()])).ToList();
+                                return (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(0)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()])).ToList();
                             }
                             return new List<Tuple<int, int>>();
                         }
@@ -290,7 +290,7 @@ namespace App.Alerts
                         // Collects the first value of each stored range, so incoming ranges can be
                         // matched against them by their first value alone.
                         List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                                      select entry[StringDecoder.GetString1435()]).ToList();
+                                                      select entry[StringDecoder.LookupString1435()]).ToList();
                         // Rejects the whole save if even one incoming first value already exists.
                         // For example, stored starts {3, 9} with incoming starts {5, 9} returns
                         // false, and nothing is written.
@@ -301,7 +301,7 @@ namespace App.Alerts
                         // The stored JSON is parsed a second time here to take both fields of each
                         // entry.
                         collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                            select new Pair<int, int>(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()]));
+                                            select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     // Pair is serialized rather than Tuple, so the property names written here
                     // decide what the reads above expect to find.
@@ -374,7 +374,7 @@ namespace App.Alerts
                     if (flag && text2 != null)
                     {
                         List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                                      select entry[StringDecoder.GetString1435()]).ToList();
+                                                      select entry[StringDecoder.LookupString1435()]).ToList();
                         // Unlike SavePageRanges, this refuses only when every incoming first value
                         // is already stored. For example, stored {3, 9} with incoming {5, 9}
                         // proceeds, while incoming {9} returns false. An empty ranges list also
@@ -384,7 +384,7 @@ namespace App.Alerts
                             return false;
                         }
                         collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                            select new Pair<int, int>(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()]));
+                                            select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     string value = JsonSerializer.Serialize(collection);
                     // The insert path sends every column. Null or empty texts are replaced with
@@ -484,7 +484,7 @@ namespace App.Alerts
                     if (flag && text2 != null)
                     {
                         List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                                      select entry[StringDecoder.GetString1435()]).ToList();
+                                                      select entry[StringDecoder.LookupString1435()]).ToList();
                         // Same all-already-present rule as SavePage, so an empty ranges list
                         // against non-NULL stored JSON returns false.
                         if (ranges.Select(range => range.Item1).ToList().All((int id) => WhitelistedUsers.Contains(id)))
@@ -492,7 +492,7 @@ namespace App.Alerts
                             return false;
                         }
                         collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
-                                            select new Pair<int, int>(entry[StringDecoder.GetString1435()], entry[StringDecoder.GetString1436()]));
+                                            select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     string value = JsonSerializer.Serialize(collection);
                     if (!flag)

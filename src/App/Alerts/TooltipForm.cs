@@ -378,7 +378,7 @@ namespace App.Alerts
                 // TopMost is dropped so the launched browser can come to the front. It is restored
                 // after 500 ms, but only if the tooltip is still visible.
                 base.TopMost = false;
-                Timer timer = new Timer
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer
                 {
                     Interval = 500
                 };
