@@ -1,0 +1,91 @@
+using App.Alerts;
+using RansomGuard;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class MonitorTests
+    {
+        private const int OtherProcess = 31337;
+
+        [Fact]
+        public void EntropySeparatesAUniformFileFromARandomOne()
+        {
+            string uniform = Path.GetTempFileName(), random = Path.GetTempFileName();
+            File.WriteAllBytes(uniform, Enumerable.Repeat((byte)'A', 50000).ToArray());
+            var bytes = new byte[50000];
+            new Random(7).NextBytes(bytes);
+            File.WriteAllBytes(random, bytes);
+            using var monitor = new FileActivityMonitor(new RansomGuardConfig());
+            Assert.Equal(0, monitor.CalculateEntropy(uniform));
+            // Head, middle and tail are sampled from a large file, and random bytes come close to 8 bits.
+            Assert.InRange(monitor.CalculateEntropy(random), 7.9, 8.0);
+            Assert.Equal(0, monitor.CalculateEntropy(uniform + ".missing"));
+        }
+
+        [Fact]
+        public void IgnoreAndWhitelistRulesReachTheMonitorThroughApplyConfiguration()
+        {
+            using var monitor = new FileActivityMonitor(new RansomGuardConfig());
+            var seen = new List<string>();
+            monitor.FileOperationDetected += (_, e) => seen.Add(e.GetSignerName());
+            const string tool = "/opt/my tools\\tool.exe";
+
+            Raise(monitor, tool, "/data\\ignored\\a.docx");
+            Raise(monitor, tool, "/data\\kept\\b.docx");
+            Assert.Equal(new[] { "/data\\ignored\\a.docx", "/data\\kept\\b.docx" }, seen);
+
+            var config = new RansomGuardConfig();
+            config.IgnoredDirectories.Add("/data\\ignored\\");
+            monitor.ApplyConfiguration(config);
+            Raise(monitor, tool, "/data\\ignored\\c.docx");
+            Raise(monitor, tool, "/data\\kept\\d.docx");
+            Assert.Equal("/data\\kept\\d.docx", seen.Last());
+            Assert.Equal(3, seen.Count);
+
+            config.WhitelistedProcesses.Add(tool);
+            monitor.ApplyConfiguration(config);
+            Raise(monitor, tool, "/data\\kept\\e.docx");
+            Assert.Equal(3, seen.Count);
+        }
+
+        [Fact]
+        public void EventsOfThisProcessAndOfLowIdsAreNeverReported()
+        {
+            using var monitor = new FileActivityMonitor(new RansomGuardConfig());
+            int count = 0;
+            monitor.FileOperationDetected += (_, _) => count++;
+            Raise(monitor, "/opt/x\\y.exe", "/data\\a.docx", System.Diagnostics.Process.GetCurrentProcess().Id);
+            Raise(monitor, "/opt/x\\y.exe", "/data\\b.docx", 4);
+            Raise(monitor, "/opt/x\\y.exe", "/data\\no-extension");
+            Assert.Equal(0, count);
+        }
+
+        [Fact]
+        public void AProcessWhoseParentCannotBeResolvedIsTrackedButNeverRaisesAThreat()
+        {
+            var config = new RansomGuardConfig { DetectionPosture = DetectionPosture.Aggressive, WiperSensitivity = WiperSensitivity.Aggressive };
+            using var monitor = new FileActivityMonitor(config);
+            var threatMonitor = new ThreatMonitor(config, monitor);
+            int threats = 0;
+            threatMonitor.ThreatDetected += (_, _) => threats++;
+            for (int i = 0; i < 400; i++)
+            {
+                threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", $"/data/file{i}.docx", "ObjectClose");
+            }
+            Assert.Equal(0, threats);
+            // A process without a usable image path is not even stored.
+            threatMonitor.RecordActivity(OtherProcess + 1, "ghost.exe", "", "/data/x.docx", "ObjectClose");
+            Assert.Equal(0, threats);
+        }
+
+        private static void Raise(FileActivityMonitor monitor, string processPath, string filePath, int processId = OtherProcess)
+        {
+            var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };
+            args.SetProcessId(processId);
+            args.SetParentPath(filePath);
+            args.SetCommandLine("Write");
+            Private.Call(monitor, "OnFileEvent", null, args);
+        }
+    }
+}

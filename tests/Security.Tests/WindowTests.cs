@@ -1,0 +1,106 @@
+using System.Drawing;
+using System.Windows.Forms;
+using App.Alerts;
+using RansomGuard;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class WindowTests
+    {
+        [Fact]
+        public void ClosingTheMainWindowSavesItsPlacementAndTheNextStartRestoresIt()
+        {
+            var bounds = new Rectangle(37, 41, 520, 380);
+            using (var first = new MainForm(true))
+            {
+                first.Show();
+                first.Bounds = bounds;
+                first.Close();
+                // A user close only hides the window to the tray.
+                Assert.False(first.Visible);
+                Assert.False(first.IsDisposed);
+            }
+            using var next = new MainForm(true);
+            next.Show();
+            Assert.Equal(bounds, next.Bounds);
+            next.Hide();
+        }
+
+        [Fact]
+        public void PlacementRoundTripsThroughTheSettingsFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.json");
+            var config = new RansomGuardConfig { MaxLogRows = 2500, ViewModeIndex = 2 };
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(10, 20, 300, 200) })
+            {
+                form.Show();
+                new WindowPlacementTracker(form).Capture(config.WindowPlacement);
+            }
+            config.Save(path);
+
+            RansomGuardConfig loaded = RansomGuardConfig.Load(path);
+            Assert.Equal(2500, loaded.MaxLogRows);
+            Assert.Equal(2, loaded.ViewModeIndex);
+            Assert.True(loaded.WindowPlacement.IsSaved());
+            using var restored = new Form();
+            new WindowPlacementTracker(restored).Restore(loaded.WindowPlacement);
+            Assert.Equal(FormStartPosition.Manual, restored.StartPosition);
+            Assert.Equal(new Rectangle(10, 20, 300, 200), restored.Bounds);
+        }
+
+        [Fact]
+        public void PlacementIsLeftAloneWhenNothingWasSavedOrNoScreenShowsIt()
+        {
+            using var form = new Form { StartPosition = FormStartPosition.CenterScreen, Bounds = new Rectangle(5, 5, 200, 100) };
+            var tracker = new WindowPlacementTracker(form);
+            tracker.Restore(new WindowPlacement { Bounds = new WindowBounds { X = 100, Y = 100, Width = 300, Height = 300 } });
+            Assert.Equal(new Rectangle(5, 5, 200, 100), form.Bounds);
+            var offScreen = new WindowPlacement();
+            offScreen.SetBounds(new WindowBounds { X = -50000, Y = -50000, Width = 300, Height = 300 });
+            offScreen.SetIsSaved(true);
+            tracker.Restore(offScreen);
+            Assert.Equal(new Rectangle(5, 5, 200, 100), form.Bounds);
+        }
+
+        [Fact]
+        public void ACorruptSettingsFileLoadsAsDefaults()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "{ not json");
+            RansomGuardConfig config = RansomGuardConfig.Load(path);
+            Assert.Equal(1000, config.MaxLogRows);
+            Assert.False(config.WindowPlacement.IsSaved());
+        }
+
+        [Fact]
+        public void TheThreatDialogClosesWithTheResultOfEachChoice()
+        {
+            var report = new ScanReport { Title = "evil.exe", Description = "C:\\evil.exe", Priority = 12, Level = 7, Rank = 300 };
+            report.SetCount(4242);
+            report.Errors.Add("File count 12");
+            var results = new List<DialogResult>();
+            int buttons;
+            using (var probe = new WarningForm(report))
+            {
+                buttons = Buttons(probe).Count;
+                Assert.Contains("4242", string.Join(" ", Texts(probe)));
+                Assert.Contains("File count 12", string.Join(" ", Texts(probe)));
+            }
+            for (int i = 0; i < buttons; i++)
+            {
+                using var dialog = new WarningForm(report);
+                Button choice = Buttons(dialog)[i];
+                dialog.Shown += (_, _) => choice.PerformClick();
+                results.Add(dialog.ShowDialog());
+            }
+            Assert.Equal(new[] { DialogResult.Cancel, DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore }, results.OrderBy(r => (int)r).ToArray());
+        }
+
+        private static List<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c))).ToList();
+
+        private static List<Button> Buttons(Form form) => All(form).OfType<Button>().ToList();
+
+        private static IEnumerable<string> Texts(Form form) => All(form).Select(c => c.Text);
+    }
+}
