@@ -97,6 +97,23 @@ namespace Security.Tests
             Assert.Equal(new[] { DialogResult.Cancel, DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore }, results.OrderBy(r => (int)r).ToArray());
         }
 
+        [Fact]
+        public void TheTooltipShowsItsTextAndGrowsWithIt()
+        {
+            using var tooltip = new TooltipForm();
+            tooltip.ShowTooltip("explorer.exe\nPath", new Point(300, 200), TooltipKind.Process);
+            Assert.True(tooltip.Visible);
+            Size small = tooltip.Size;
+            tooltip.ShowTooltip("explorer.exe\nPath\n" + new string('W', 80) + "\nSigner\nSHA-256", new Point(300, 200), TooltipKind.Process, 3);
+            Assert.True(tooltip.Width > small.Width && tooltip.Height > small.Height);
+            tooltip.Refresh();
+            Assert.True(tooltip.ContainsPoint(tooltip.PointToScreen(new Point(2, 2))));
+            tooltip.ShowTooltip("C:\\a\\b.txt", new Point(10, 10), TooltipKind.FilePath);
+            Assert.True(tooltip.Height < small.Height);
+            tooltip.HideTooltip();
+            Assert.False(tooltip.Visible);
+        }
+
         private static List<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c))).ToList();
 
         private static List<Button> Buttons(Form form) => All(form).OfType<Button>().ToList();
