@@ -165,7 +165,7 @@ namespace App.Alerts
         private const string MICROSOFT_PUBLISHER = "Microsoft";
         #endregion
 
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [MethodImpl((MethodImplOptions)512)] // AggressiveOptimization, which net48 does not name
         public static bool IsMicrosoftSigned(string filePath, bool allowRevoke = false)
         {
             if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
@@ -215,7 +215,7 @@ namespace App.Alerts
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [MethodImpl((MethodImplOptions)512)] // AggressiveOptimization, which net48 does not name
         private static unsafe bool VerifyFileSignature(string filePath, bool allowRevoke, byte[] fileHash)
         {
             Guid* guidPtr = stackalloc Guid[2];
@@ -278,7 +278,7 @@ namespace App.Alerts
             return false;
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [MethodImpl((MethodImplOptions)512)] // AggressiveOptimization, which net48 does not name
         private static bool TrySignatureFromPath(string signatureFilePath, string fileToCheckPath, byte[] hash, IntPtr hCatAdmin, bool allowRevoke)
         {
             if (hash == null) return false;
@@ -377,7 +377,7 @@ namespace App.Alerts
             return (char)(value < 10 ? '0' + value : 'A' + (value - 10));
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [MethodImpl((MethodImplOptions)512)] // AggressiveOptimization, which net48 does not name
         private static bool CheckHVStatus(IntPtr hWVTStateData)
         {
             if (hWVTStateData == IntPtr.Zero) return false;
@@ -418,7 +418,7 @@ namespace App.Alerts
             }
         }
 
-        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [MethodImpl((MethodImplOptions)512)] // AggressiveOptimization, which net48 does not name
         private static int GetFileHash(string filePath, Span<byte> buffer)
         {
             var hFile = CreateFile(filePath, 0x80000000, 1, IntPtr.Zero, 3, 0, IntPtr.Zero);
