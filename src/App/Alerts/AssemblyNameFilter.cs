@@ -1,4 +1,5 @@
 using App.Text;
+using RansomGuard;
 
 namespace App.Alerts
 {
@@ -56,15 +57,8 @@ namespace App.Alerts
                 return hash;
             }
             var (status, subject, issuer, _, validTo, reason) = SignatureVerifier2.GetSignerStatus(path);
-            string statusText;
-            try
-            {
-                statusText = SignatureReader.GetSignatureStatus(path);
-            }
-            catch (Exception exception)
-            {
-                statusText = reason ?? exception.Message;
-            }
+            // A trusted signature carries no reason, so it is written as the reader's trusted text.
+            string statusText = status == SignerStatus.Trusted ? StringDecoder.GetString316() : reason;
             return string.Join("|", hash, subject, status, statusText, validTo?.ToString("u"), issuer);
         }
 
