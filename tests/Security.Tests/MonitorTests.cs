@@ -79,6 +79,26 @@ namespace Security.Tests
             Assert.Equal(0, threats);
         }
 
+        [Fact]
+        public void ABurstOfClosesOnDocumentsRaisesTheWiperAlert()
+        {
+            var config = new RansomGuardConfig();
+            using var monitor = new FileActivityMonitor(config);
+            var threatMonitor = new ThreatMonitor(config, monitor);
+            var reports = new List<ScanReport>();
+            threatMonitor.ThreatDetected += (_, report) => reports.Add(report);
+            threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", "/data/file0.docx", "ObjectClose");
+            // On Windows ntdll reports the parent; here the code cannot resolve it.
+            Private.Get<Dictionary<int, FileRecord>>(threatMonitor, "_records")[OtherProcess].ParentId = 1;
+            for (int i = 1; i < 40; i++)
+            {
+                threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", $"/data/file{i}.docx", "ObjectClose");
+            }
+            ScanReport threat = Assert.Single(reports);
+            Assert.Equal(OtherProcess, threat.GetCount());
+            Assert.Contains(threat.Errors, line => line.StartsWith("WIPER DETECTED: Wiper command sequence"));
+        }
+
         private static void Raise(FileActivityMonitor monitor, string processPath, string filePath, int processId = OtherProcess)
         {
             var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };

@@ -36,8 +36,8 @@ namespace Security.Tests
             Assert.Equal(72u, Private.Get<uint>(extractor, "S_OH_CLRRuntimeHeader_Size"));
             Assert.InRange(Private.Get<float>(extractor, "Sec1_Entropy"), 3f, 8f);
             // A managed executable imports only mscoree's _CorExeMain. The weighted API table after
-            // the import hash is keyed by hidden names, which all read as the same blank, so the
-            // analysis stops there and the report is not built.
+            // the import hash is keyed by hidden names, whose blank lengths repeat every 40
+            // accessors, so its keys collide, the analysis stops there and the report is not built.
             string impHash = string.Concat(MD5.Create().ComputeHash(Encoding.ASCII.GetBytes("mscoree._corexemain")).Select(b => b.ToString("x2")));
             Assert.Equal(impHash, Private.Get<string>(extractor, "ImpHash"));
             Assert.Contains("mscoree.dll", Private.Get<List<string>>(extractor, "AllImportPaths"));

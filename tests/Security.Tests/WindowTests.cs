@@ -1,6 +1,9 @@
+using System.Collections.Concurrent;
 using System.Drawing;
+using System.Threading.Channels;
 using System.Windows.Forms;
 using App.Alerts;
+using App.Text;
 using RansomGuard;
 using Xunit;
 
@@ -25,6 +28,45 @@ namespace Security.Tests
             next.Show();
             Assert.Equal(bounds, next.Bounds);
             next.Hide();
+        }
+
+        [Fact]
+        public void FileEventsBecomeLogRowsWithTheirOwnColumnsAndTheSearchHidesTheOthers()
+        {
+            using var form = new MainForm(true);
+            var monitor = Private.Get<FileActivityMonitor>(form, "monitor");
+            var events = Private.Get<Channel<ProcessActivityEventArgs>>(Private.Get<FileActivityMonitor2>(monitor, "fileMonitor"), "_fileEvents");
+            events.Writer.TryWrite(FileEvent(5150, "/opt/apps\\notepad.exe", "/home/bob\\report.docx"));
+            events.Writer.TryWrite(FileEvent(5151, "/opt/apps\\paint.exe", "/home/bob\\cat.png"));
+            var incoming = Private.Get<ConcurrentQueue<SignerEventArgs>>(form, "incomingEvents");
+            Assert.True(SpinWait.SpinUntil(() => incoming.Count == 2, 5000));
+            Private.Call(form, "OnUiPumpTick", null, EventArgs.Empty);
+
+            var grid = Private.Get<DataGridView>(form, "logGrid");
+            Assert.Equal(2, grid.Rows.Count);
+            DataGridViewRow first = grid.Rows[0];
+            Assert.Equal("/home/bob\\report.docx", first.Cells[StringDecoder.GetString617()].Value);
+            Assert.Equal("5150", first.Cells[StringDecoder.GetString621()].Value);
+            Assert.EndsWith("notepad.exe", (string)first.Cells[StringDecoder.GetString627()].Value);
+            Assert.Equal("/home/bob\\report.docx", first.Cells[StringDecoder.GetString628()].Value);
+
+            Private.Call(form, "OnSearchEnter", null, EventArgs.Empty);
+            Private.Get<ToolStripTextBox>(form, "searchBox").Text = "cat.png";
+            Private.Call(form, "OnSearchDebounceTick", null, EventArgs.Empty);
+            Assert.False(grid.Rows[0].Visible);
+            Assert.True(grid.Rows[1].Visible);
+        }
+
+        [Fact]
+        public void EndAndBackUpCopiesTheFileIntoTheBackupFolderBesideTheSettingsFile()
+        {
+            using var form = new MainForm(true);
+            Assert.True(File.Exists(Private.Get<string>(form, "ConfigPath")));
+            string backupFolder = Private.Get<string>(form, "BackupFolder");
+            string source = Path.GetTempFileName();
+            File.WriteAllText(source, "payload");
+            Assert.True(ProcessTreeTools.BackupFile(source, backupFolder));
+            Assert.Contains(Directory.GetFiles(backupFolder), f => f.EndsWith("_" + Path.GetFileName(source)) && File.ReadAllText(f) == "payload");
         }
 
         [Fact]
@@ -112,6 +154,15 @@ namespace Security.Tests
             Assert.True(tooltip.Height < small.Height);
             tooltip.HideTooltip();
             Assert.False(tooltip.Visible);
+        }
+
+        private static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
+        {
+            var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };
+            args.SetProcessId(processId);
+            args.SetParentPath(filePath);
+            args.SetCommandLine("Write");
+            return args;
         }
 
         private static List<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c))).ToList();

@@ -131,7 +131,7 @@ namespace App.Alerts {
                 config.Save(ConfigPath);
                 // Opacity is set to 0 before hiding, so the next ShowFromTray starts fully
                 // transparent for the fade-in.
-                Opacity = 0; Hide(); ShowInTaskbar = false;
+                Opacity = 0; ShowInTaskbar = false; Hide();
                 return;
             }
             placementTracker?.Capture(config.WindowPlacement);
