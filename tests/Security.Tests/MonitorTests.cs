@@ -101,11 +101,17 @@ namespace Security.Tests
 
         private static void Raise(FileActivityMonitor monitor, string processPath, string filePath, int processId = OtherProcess)
         {
+            Private.Call(monitor, "OnFileEvent", null, FileEvent(processId, processPath, filePath));
+        }
+
+        /// <summary>A write event as FileActivityMonitor2 builds it from a kernel callback.</summary>
+        internal static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
+        {
             var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };
             args.SetProcessId(processId);
             args.SetParentPath(filePath);
             args.SetCommandLine("Write");
-            Private.Call(monitor, "OnFileEvent", null, args);
+            return args;
         }
     }
 }

@@ -36,8 +36,8 @@ namespace Security.Tests
             using var form = new MainForm(true);
             var monitor = Private.Get<FileActivityMonitor>(form, "monitor");
             var events = Private.Get<Channel<ProcessActivityEventArgs>>(Private.Get<FileActivityMonitor2>(monitor, "fileMonitor"), "_fileEvents");
-            events.Writer.TryWrite(FileEvent(5150, "/opt/apps\\notepad.exe", "/home/bob\\report.docx"));
-            events.Writer.TryWrite(FileEvent(5151, "/opt/apps\\paint.exe", "/home/bob\\cat.png"));
+            events.Writer.TryWrite(MonitorTests.FileEvent(5150, "/opt/apps\\notepad.exe", "/home/bob\\report.docx"));
+            events.Writer.TryWrite(MonitorTests.FileEvent(5151, "/opt/apps\\paint.exe", "/home/bob\\cat.png"));
             var incoming = Private.Get<ConcurrentQueue<SignerEventArgs>>(form, "incomingEvents");
             Assert.True(SpinWait.SpinUntil(() => incoming.Count == 2, 5000));
             Private.Call(form, "OnUiPumpTick", null, EventArgs.Empty);
@@ -154,15 +154,6 @@ namespace Security.Tests
             Assert.True(tooltip.Height < small.Height);
             tooltip.HideTooltip();
             Assert.False(tooltip.Visible);
-        }
-
-        private static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
-        {
-            var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };
-            args.SetProcessId(processId);
-            args.SetParentPath(filePath);
-            args.SetCommandLine("Write");
-            return args;
         }
 
         private static List<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c))).ToList();
