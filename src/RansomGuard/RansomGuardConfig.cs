@@ -57,8 +57,8 @@ public class RansomGuardConfig
         {
             return new RansomGuardConfig();
         }
-        // Any read or parse failure falls back to defaults, so a corrupt file silently resets
-        // every setting.
+        // Any read or parse failure falls back to defaults. The file is first copied aside, so the
+        // next save does not lose the user's settings.
         try
         {
             string json = File.ReadAllText(path);
@@ -70,6 +70,7 @@ public class RansomGuardConfig
         }
         catch
         {
+            try { File.Copy(path, path + ".unreadable", true); } catch { }
             return new RansomGuardConfig();
         }
     }

@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Reflection;
+using System.Threading.Channels;
 using App.Alerts;
 using RansomGuard;
 using Xunit;
@@ -74,9 +77,14 @@ namespace Security.Tests
                 threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", $"/data/file{i}.docx", "ObjectClose");
             }
             Assert.Equal(0, threats);
-            // A process without a usable image path is not even stored.
+            // A process without a usable image path is not even stored, unless the info cache knows its path.
             threatMonitor.RecordActivity(OtherProcess + 1, "ghost.exe", "", "/data/x.docx", "ObjectClose");
             Assert.Equal(0, threats);
+            var records = Private.Get<Dictionary<int, FileRecord>>(threatMonitor, "_records");
+            Assert.False(records.ContainsKey(OtherProcess + 1));
+            FileInfoCache.Current.Update(OtherProcess + 2, "/opt/known\\tool.exe", "tool.exe");
+            threatMonitor.RecordActivity(OtherProcess + 2, "tool.exe", "", "/data/x.docx", "ObjectClose");
+            Assert.Equal("/opt/known\\tool.exe", records[OtherProcess + 2].Comment);
         }
 
         [Fact]
@@ -97,6 +105,36 @@ namespace Security.Tests
             ScanReport threat = Assert.Single(reports);
             Assert.Equal(OtherProcess, threat.GetCount());
             Assert.Contains(threat.Errors, line => line.StartsWith("WIPER DETECTED: Wiper command sequence"));
+
+            // Once the one-second burst window has passed, a further close meets only the tier-1
+            // thresholds, and the tier stays where the burst put it.
+            Thread.Sleep(1100);
+            threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", "/data/file40.docx", "ObjectClose");
+            object stats = ((IDictionary)Private.Get<object>(threatMonitor, "_wiperStats"))[OtherProcess];
+            Assert.Equal("Tier2", stats.GetType().GetField("Tier").GetValue(stats).ToString());
+        }
+
+        [Fact]
+        public void AfterStopAStartedMonitorRaisesFileEventsAgain()
+        {
+            using var monitor = new FileActivityMonitor2();
+            var seen = new List<string>();
+            monitor.FileEvent += (_, e) => seen.Add(e.GetParentPath());
+            monitor.Stop2();
+            // Kernel tracing is missing here, so Start throws once the pump runs again.
+            Record.Exception(() => monitor.Start());
+            Private.Get<Channel<ProcessActivityEventArgs>>(monitor, "_fileEvents").Writer.TryWrite(FileEvent(OtherProcess, "/opt/x\\y.exe", "/data\\a.docx"));
+            Assert.True(SpinWait.SpinUntil(() => seen.Count == 1, 5000));
+        }
+
+        [Fact]
+        public void SuspendingATreeEndsWhenParentIdsFormACycle()
+        {
+            var childMap = new Dictionary<int, List<int>> { [900001] = new() { 900002 }, [900002] = new() { 900001 } };
+            var suspended = new HashSet<int>();
+            MethodInfo walk = typeof(ProcessTreeTools).GetMethod("SuspendDescendants", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.True(Task.Run(() => walk.Invoke(null, new object[] { 900001, childMap, suspended })).Wait(5000));
+            Assert.True(suspended.SetEquals(new[] { 900001, 900002 }));
         }
 
         private static void Raise(FileActivityMonitor monitor, string processPath, string filePath, int processId = OtherProcess)

@@ -1,4 +1,5 @@
 using System.Reflection.PortableExecutable;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using App.Alerts;
@@ -20,6 +21,22 @@ namespace Security.Tests
             Assert.False(DllChecker.IsSupportedDllFile(Dll));
             Assert.False(DllChecker.IsSupportedDllFile(text));
             Assert.False(DllChecker.IsSupportedDllFile(text + ".missing"));
+            // A DOS header whose PE header offset is negative.
+            byte[] header = new byte[64];
+            header[0] = (byte)'M';
+            header[1] = (byte)'Z';
+            BitConverter.GetBytes(-8).CopyTo(header, 0x3C);
+            File.WriteAllBytes(text, header);
+            Assert.False(DllChecker.IsSupportedDllFile(text));
+        }
+
+        [DllImport("kernel32.dll", EntryPoint = "CreateRemoteThread")]
+        private static extern IntPtr Harmless();
+
+        [Fact]
+        public void APInvokeIsListedByItsLibraryAndEntryPointWhateverItsManagedName()
+        {
+            Assert.Contains(AssemblyScanner.CollectReferencedNames(typeof(ScannerTests).Assembly.Location), name => name.EndsWith("kernel32.dll!CreateRemoteThread"));
         }
 
         [Fact]
@@ -42,6 +59,13 @@ namespace Security.Tests
             Assert.Equal(impHash, Private.Get<string>(extractor, "ImpHash"));
             Assert.Contains("mscoree.dll", Private.Get<List<string>>(extractor, "AllImportPaths"));
             extractor.Dispose();
+
+            // A copy cut short inside its last section still has its strings read.
+            string truncated = Path.GetTempFileName();
+            byte[] bytes = File.ReadAllBytes(Exe);
+            File.WriteAllBytes(truncated, bytes.Take(headers.SectionHeaders.Last().PointerToRawData + 16).ToArray());
+            var cut = new PeFeatureExtractor(truncated, "key", bytes.Length, 1, 1, 1);
+            Assert.Contains("mscoree.dll", Private.Get<List<string>>(cut, "AllImportPaths"));
         }
 
         [Fact]
@@ -49,7 +73,9 @@ namespace Security.Tests
         {
             string text = Path.GetTempFileName();
             File.WriteAllText(text, new string('x', 500));
+            new PeFeatureExtractor(Exe, "key", 1, 1, 1, 1).GetReport().Add("report of an earlier file");
             var extractor = new PeFeatureExtractor(text, "key", 500, 1, 1, 1);
+            Assert.Empty(extractor.GetReport());
             Assert.Equal(0, Private.Get<ushort>(extractor, "S_Header_NumberOfSections"));
             Assert.Equal(string.Empty, Private.Get<string>(extractor, "ImpHash"));
         }

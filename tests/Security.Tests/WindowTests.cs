@@ -55,6 +55,27 @@ namespace Security.Tests
             Private.Call(form, "OnSearchDebounceTick", null, EventArgs.Empty);
             Assert.False(grid.Rows[0].Visible);
             Assert.True(grid.Rows[1].Visible);
+
+            // Ignoring an extension from the row menu hides the rows already shown.
+            grid.ClearSelection();
+            grid.Rows[0].Selected = true;
+            var answer = new System.Windows.Forms.Timer { Interval = 100 };
+            // The confirmation's first button is Yes.
+            answer.Tick += (_, _) => Application.OpenForms.Cast<Form>().Where(open => open != form).SelectMany(Buttons).FirstOrDefault()?.PerformClick();
+            answer.Start();
+            Private.Call(form, "OnIgnoreExtensionClick", null, EventArgs.Empty);
+            answer.Dispose();
+            var config = Private.Get<RansomGuardConfig>(form, "config");
+            try
+            {
+                Assert.Contains(".docx", config.IgnoredExtensions);
+                Assert.False(grid.Rows[0].Visible);
+            }
+            finally
+            {
+                config.IgnoredExtensions.Remove(".docx");
+                config.Save(Private.Get<string>(form, "ConfigPath"));
+            }
         }
 
         [Fact]
@@ -146,12 +167,17 @@ namespace Security.Tests
             tooltip.ShowTooltip("explorer.exe\nPath", new Point(300, 200), TooltipKind.Process);
             Assert.True(tooltip.Visible);
             Size small = tooltip.Size;
-            tooltip.ShowTooltip("explorer.exe\nPath\n" + new string('W', 80) + "\nSigner\nSHA-256", new Point(300, 200), TooltipKind.Process, 3);
+            string alert = "explorer.exe\nPath\n" + new string('W', 80) + "\nSigner\nSHA-256";
+            tooltip.ShowTooltip(alert, new Point(300, 200), TooltipKind.Process, 3);
             Assert.True(tooltip.Width > small.Width && tooltip.Height > small.Height);
+            Size large = tooltip.Size;
             tooltip.Refresh();
             Assert.True(tooltip.ContainsPoint(tooltip.PointToScreen(new Point(2, 2))));
             tooltip.ShowTooltip("C:\\a\\b.txt", new Point(10, 10), TooltipKind.FilePath);
             Assert.True(tooltip.Height < small.Height);
+            // The same alert text after a file path is laid out again, not left on the path's lines.
+            tooltip.ShowTooltip(alert, new Point(300, 200), TooltipKind.Process, 3);
+            Assert.Equal(large, tooltip.Size);
             tooltip.HideTooltip();
             Assert.False(tooltip.Visible);
         }

@@ -37,8 +37,9 @@ namespace App.Alerts
                         // classes are checked too.
                         foreach (var method in type.Methods.Where(m => m.HasPInvokeInfo)) {
                              // The name that gets tested is the decoded prefix joined to the
-                             // managed method name. It is not the DLL named in the PInvokeInfo.
-                             var dllName = StringDecoder.GetString968() + method.Name;
+                             // DLL and the entry point named in the PInvokeInfo, not the managed
+                             // method name, which may be anything.
+                             var dllName = StringDecoder.GetString968() + method.PInvokeInfo.Module.Name + "!" + method.PInvokeInfo.EntryPoint;
                              if (AssemblyNameFilter.Matches(dllName)) found.Add(dllName);
                         }
                     }

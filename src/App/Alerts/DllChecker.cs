@@ -51,8 +51,8 @@ namespace App.Alerts
         /// <returns>True se arquivo possui DOS Header e PE Header válidos e não é uma DLL</returns>
         internal static bool IsSupportedDllFile(string path)
         {
-            // Only InvalidOperationException is translated into false; it is the exception
-            // ReadStruct throws for short reads.
+            // InvalidOperationException, which ReadStruct throws for short reads, and IOException
+            // are translated into false.
             try
             {
                 // Validação de parâmetro de entrada
@@ -97,6 +97,12 @@ namespace App.Alerts
             catch (InvalidOperationException)
             {
                 // Falha: leitura incompleta ou conversão de estrutura
+                return false;
+            }
+            catch (IOException)
+            {
+                // A negative header offset fails the seek, and a file locked by another process
+                // fails the open.
                 return false;
             }
         }

@@ -997,6 +997,8 @@ namespace App.Alerts
                         }
                     }
                 }
+                // Paths cached while a device was unknown are resolved again with the new maps.
+                normalizedPathCache.Clear();
             }
             catch
             {

@@ -43,8 +43,8 @@ namespace App.Alerts
 
         private readonly Channel<ProcessActivityEventArgs> _fileEvents;
         private readonly Channel<ProcessEventArgs> _renameEvents;
-        private readonly CancellationTokenSource _cts;
-        private readonly Task _pumpTask;
+        private CancellationTokenSource _cts;
+        private Task _pumpTask;
         private TraceEventSession _session;
         private Task _processingTask;
         private bool _disposed;
@@ -97,6 +97,13 @@ namespace App.Alerts
                 if (_disposed)
                 {
                     throw new ObjectDisposedException(StringDecoder.GetString37());
+                }
+
+                // Stop2 cancels the pump, so a start after it runs a new one.
+                if (_cts.IsCancellationRequested)
+                {
+                    _cts = new CancellationTokenSource();
+                    _pumpTask = Task.Run(() => PumpEventsAsync(_cts.Token));
                 }
 
                 if (_session != null)
@@ -292,11 +299,20 @@ namespace App.Alerts
                 session.Source.Kernel.FileIORename += OnFileRename;
                 session.Source.Kernel.FileIODelete += OnFileDelete;
                 session.Source.Kernel.FileIOFileDelete += OnFileDeleteName;
-                session.Source.Kernel.FileIOQueryInfo += OnFileDispositionInfo;
+                session.Source.Kernel.FileIOSetInfo += OnFileDispositionInfo;
                 session.Source.Process();
             }
             catch (Exception)
             {
+                // A failed session is cleared, so the next Start creates a new one.
+                lock (_sync)
+                {
+                    if (_session == session)
+                    {
+                        _session = null;
+                        session.Dispose();
+                    }
+                }
             }
         }
 
@@ -641,15 +657,17 @@ namespace App.Alerts
         {
             ChannelReader<ProcessActivityEventArgs> fileReader = _fileEvents.Reader;
             ChannelReader<ProcessEventArgs> renameReader = _renameEvents.Reader;
+            Task<bool> fileReady = null;
+            Task<bool> renameReady = null;
 
             while (!token.IsCancellationRequested)
             {
                 try
                 {
-                    // Both waits are recreated each pass. Both readers are drained after WhenAny
-                    // because both may be ready.
-                    Task<bool> fileReady = fileReader.WaitToReadAsync(token).AsTask();
-                    Task<bool> renameReady = renameReader.WaitToReadAsync(token).AsTask();
+                    // A wait is recreated only once it has completed, so an idle channel keeps one
+                    // waiter. Both readers are drained after WhenAny because both may be ready.
+                    if (fileReady == null || fileReady.IsCompleted) fileReady = fileReader.WaitToReadAsync(token).AsTask();
+                    if (renameReady == null || renameReady.IsCompleted) renameReady = renameReader.WaitToReadAsync(token).AsTask();
 
                     Task<bool> completed = await Task.WhenAny(fileReady, renameReady).ConfigureAwait(false);
                     // A cancelled wait loops back, and the loop condition then ends the pump.

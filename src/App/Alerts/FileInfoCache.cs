@@ -22,8 +22,9 @@ public sealed class FileInfoCache
     }
 
     /// <summary>
-    /// The lookup and the insert are separate steps. A new entry starts enabled and stamped with
-    /// the current UTC time, which PurgeStale later compares against.
+    /// When two threads add the same id, both get the entry that was stored first. A new entry
+    /// starts enabled and stamped with the current UTC time, which PurgeStale later compares
+    /// against.
     /// </summary>
     private SignerInfo GetOrAdd(int id)
     {
@@ -35,9 +36,7 @@ public sealed class FileInfoCache
         signerInfo.SetId(id);
         signerInfo.SetCreated(DateTime.UtcNow);
         signerInfo.SetIsEnabled(true);
-        value = signerInfo;
-        entries[id] = value;
-        return value;
+        return entries.GetOrAdd(id, signerInfo);
     }
 
     public static SignerInfo? Get(int id)
@@ -114,9 +113,9 @@ public sealed class FileInfoCache
         {
             return (signerInfo.GetHash(), signerInfo.GetPath());
         }
-        // The size is used as another cache key. If an entry exists under that number, its path,
-        // name and enabled flag are copied.
-        int num = entry.GetSize();
+        // The size, the one passed or else the stored one, is used as another cache key. If an
+        // entry exists under that number, its path, name and enabled flag are copied.
+        int num = size ?? entry.GetSize();
         if (num > 0 && entries.TryGetValue(num, out var value))
         {
             entry.SetHash(value.GetHash());
@@ -188,7 +187,7 @@ public sealed class FileInfoCache
         entry.SetPublisher(publisher);
         entry.SetNote(note);
         entry.SetIsSigned(note != null && note.IndexOf(StringDecoder.GetString351(), StringComparison.OrdinalIgnoreCase) >= 0);
-        entry.SetIsRevoked(signerStatus == SignerStatus.Trusted);
+        entry.SetIsRevoked(signerStatus == SignerStatus.Blocked);
     }
 
     public void Remove(int id)

@@ -1036,10 +1036,11 @@ namespace App.Alerts {
                 var extended = additionalChain.Count >= 2;
                 using var measureGraphics = logGrid.CreateGraphics();
                 // The label column width is the widest of the four labels plus 6 pixels. PadRight
-                // takes a character count, so this pixel width is used as a number of characters
-                // and only gives rough alignment.
-                var cw = new[] { StringDecoder.GetString662(), StringDecoder.GetString663(), StringDecoder.GetString664(), StringDecoder.GetString665() }
-                    .Max(label => TextRenderer.MeasureText(measureGraphics, label, logGrid.Font).Width) + 6;
+                // takes a character count, so the width is divided by the width of one digit,
+                // which gives rough alignment.
+                var cw = (new[] { StringDecoder.GetString662(), StringDecoder.GetString663(), StringDecoder.GetString664(), StringDecoder.GetString665() }
+                    .Max(label => TextRenderer.MeasureText(measureGraphics, label, logGrid.Font).Width) + 6)
+                    / Math.Max(1, TextRenderer.MeasureText(measureGraphics, "0", logGrid.Font, Size.Empty, TextFormatFlags.NoPadding).Width);
                 var sbuf = new StringBuilder(512);
                 sbuf.AppendLine(resolvedFromFamily ? StringDecoder.GetString667() : StringDecoder.GetString666());
                 sbuf.AppendLine();
@@ -1142,7 +1143,7 @@ namespace App.Alerts {
                 // The configuration is saved and loaded again, so the monitor gets the same object
                 // that later edits will change. The filter is re-applied because the ignore lists
                 // affect which rows are shown.
-                if (changed) { config.Save(ConfigPath); config = RansomGuardConfig.Load(ConfigPath); monitor.ApplyConfiguration(config); ApplyFilter(); }
+                if (changed) { config.Save(ConfigPath); config = RansomGuardConfig.Load(ConfigPath); monitor.ApplyConfiguration(config); lastAppliedFilter = null; ApplyFilter(); }
             } catch {
                 _ = MessageBox.Show(StringDecoder.GetString674(), StringDecoder.GetString611(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -1154,6 +1155,8 @@ namespace App.Alerts {
                 foreach (var obj in logGrid.SelectedRows) {
                     var path = ((DataGridViewRow)obj).Cells[StringDecoder.GetString617()].Value?.ToString();
                     if (string.IsNullOrWhiteSpace(path)) continue;
+                    // A rename row holds "old → new"; the new path is the one used.
+                    if (path.Contains('→')) path = path.Split(new[] { '→' }, 2)[1].Trim();
                     string? exeDirPath;
                     // A selected row whose path is itself a folder ignores that folder. Otherwise
                     // the file's parent folder is used.
@@ -1176,7 +1179,7 @@ namespace App.Alerts {
                 var changed = false; foreach (var d in directories) if (config.IgnoredDirectories.Add(d)) changed = true;
                 if (changed) {
                     config.Save(ConfigPath); config = RansomGuardConfig.Load(ConfigPath);
-                    monitor.ApplyConfiguration(config); ApplyFilter();
+                    monitor.ApplyConfiguration(config); lastAppliedFilter = null; ApplyFilter();
                 }
             } catch {
                 _ = MessageBox.Show(StringDecoder.GetString679(), StringDecoder.GetString613(), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1212,7 +1215,7 @@ namespace App.Alerts {
                     if (config.WhitelistedProcesses.Add(p)) changed = true;
                 if (changed) {
                     config.Save(ConfigPath); config = RansomGuardConfig.Load(ConfigPath);
-                    monitor.ApplyConfiguration(config); ApplyFilter();
+                    monitor.ApplyConfiguration(config); lastAppliedFilter = null; ApplyFilter();
                 }
             } catch {
                 _ = MessageBox.Show(StringDecoder.GetString684(), StringDecoder.GetString615(), MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1362,9 +1365,22 @@ namespace App.Alerts {
             lastAppliedFilter = search; // remember last applied filter
             foreach (DataGridViewRow row in logGrid.Rows) {
                 if (row.IsNewRow) continue; // skip new row placeholder
-                row.Visible = !hasSearch || RowMatches(row, search);
+                row.Visible = (!hasSearch || RowMatches(row, search)) && !IsIgnoredRow(row);
             }
             logGrid.ClearSelection();
+        }
+        /// <summary>
+        /// A row of an ignored extension or folder, as AddLogRow tests them, or of a trusted
+        /// process, which the monitor drops, is hidden once the ignore lists change.
+        /// </summary>
+        private bool IsIgnoredRow(DataGridViewRow row) {
+            var path = row.Cells[StringDecoder.GetString617()].Value?.ToString();
+            if (string.IsNullOrWhiteSpace(path)) return false;
+            var directory = Path.GetDirectoryName(path)?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
+            if (!string.IsNullOrWhiteSpace(directory) && !directory.EndsWith("\\")) directory += StringDecoder.GetString27();
+            return config.IgnoredExtensions.Contains(Path.GetExtension(path).ToLowerInvariant())
+                || config.IgnoredDirectories.Any(s => directory.StartsWith(s, StringComparison.OrdinalIgnoreCase))
+                || config.IsWhitelisted(row.Cells[StringDecoder.GetString627()].Value?.ToString());
         }
         private static bool RowMatches(DataGridViewRow row, string search) {
             foreach (DataGridViewCell cell in row.Cells) {
@@ -1377,9 +1393,13 @@ namespace App.Alerts {
             int displayed = logGrid.DisplayedRowCount(false);
             int first = logGrid.FirstDisplayedScrollingRowIndex;
             if (displayed <= 0 || first < 0) return true;
-            // The view counts as at the bottom when the last fully displayed row is the last row.
-            // An empty grid, or one with no displayed rows, counts as at the bottom.
-            return first + displayed - 1 >= logGrid.RowCount - 1;
+            // The view counts as at the bottom when the last fully displayed row is the last
+            // visible row. The displayed count covers visible rows only, so the walk from the first
+            // displayed row steps over rows the search hides. An empty grid, or one with no
+            // displayed rows, counts as at the bottom.
+            int last = first;
+            for (int shown = 1; shown < displayed && last >= 0; shown++) last = logGrid.Rows.GetNextRow(last, DataGridViewElementStates.Visible);
+            return last < 0 || last >= logGrid.Rows.GetLastRow(DataGridViewElementStates.Visible);
         }
 
         private void ScrollToLastVisibleRow(bool scroll) {
@@ -1647,6 +1667,8 @@ namespace App.Alerts {
             }
         }
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
+            // While the search box has focus, copy and select-all act on its text.
+            if (searchBox.Focused && (keyData == (Keys.Control | Keys.C) || keyData == (Keys.Control | Keys.A))) return base.ProcessCmdKey(ref msg, keyData);
             if (keyData == (Keys.Control | Keys.C)) { CopySelection(); return true; }
             if (keyData == (Keys.Control | Keys.Shift | Keys.C)) { CopyAllAsCsv(); return true; }
             if (keyData == (Keys.Control | Keys.A)) { SelectAllVisibleRows(); return true; }
@@ -1870,7 +1892,7 @@ namespace App.Alerts {
                 try {
                     var psCommand = $"Get-ScheduledTask -TaskName 'RansomGuard' | Select-Object -ExpandProperty Actions | Select-Object -First 1 | Select-Object Execute | Format-List";
 
-                    var process = Process.Start(new ProcessStartInfo {
+                    using var process = Process.Start(new ProcessStartInfo {
                         FileName = StringDecoder.GetString902(),
                         Arguments = psCommand,
                         UseShellExecute = false,
@@ -1943,6 +1965,9 @@ namespace App.Alerts {
                 resumeIcon?.Dispose();
                 copyIcon?.Dispose();
                 clearIcon?.Dispose();
+                uiPumpTimer.Dispose();
+                trayIcon?.ContextMenuStrip?.Dispose();
+                trayIcon?.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -1963,10 +1988,11 @@ namespace App.Alerts {
         private void StartMonitor() {
             try {
                 // The monitor starts after a 500 ms delay on a background thread, so the
-                // constructor and first paint are not held up. Start failures are swallowed.
+                // constructor and first paint are not held up. A start failure is shown from the
+                // tray on the UI thread.
                 Thread.Sleep(500);
                 monitor.Start();
-            } catch { }
+            } catch (Exception ex) { uiContext.Post(_ => ShowBalloon(StringDecoder.GetString3(), ex.Message), null); }
         }
         private void ScrollToLatestOnShow() => JumpToLatest(true);
         private async Task SyncStartupOnShowAsync() {

@@ -27,7 +27,7 @@ namespace App.Alerts
 
         /// <summary>
         /// Returns the static list itself, not a copy. Because records is static, this is the
-        /// report built by the most recent BuildRecords call on any instance.
+        /// report of the most recent analysis on any instance, empty when that analysis failed.
         /// </summary>
         internal List<string> GetReport()
         {
@@ -234,14 +234,14 @@ namespace App.Alerts
         private ManualResetEvent doneEvent = new ManualResetEvent(false);
 
         /// <summary>
-        /// Static, so every instance shares it. BuildRecords replaces it with a new list each time,
-        /// and GetReport returns whatever list is current.
+        /// Static, so every instance shares it. Analyze empties it and BuildRecords replaces it with
+        /// a new list, and GetReport returns whatever list is current.
         /// </summary>
         private static List<string> records = new List<string>();
 
         /// <summary>
         /// All analysis runs inside the constructor. Exceptions are swallowed, so a caller learns
-        /// of a failure only through an empty or old report.
+        /// of a failure only through an empty report.
         /// </summary>
         internal PeFeatureExtractor(string _targetPath, string _name, long _fileSize, int _returnPaths, int _returnStrings, int _returnDetections)
         {
@@ -273,6 +273,8 @@ namespace App.Alerts
         {
             try
             {
+                // Cleared first, so a file that fails gives an empty report, not the last file's.
+                records = new List<string>();
                 // The size passed in by the caller is checked, not the size on disk. A zero or
                 // negative value skips the analysis even if the file exists.
                 if (!System.IO.File.Exists(filePath) || size <= 0) { doneEvent.Set(); return false; }
@@ -455,8 +457,10 @@ namespace App.Alerts
                             // would begin. For example, with a buffer of 10000 bytes and a last
                             // section ending at 9000, FreeSpace is 1000.
                             IMAGE_SECTION_HEADER cfgArea = peFile.ImageSectionHeaders.Last();
-                            try { LastSectionStart = cfgArea.PointerToRawData + cfgArea.SizeOfRawData; } catch (Exception) { LastSectionStart = uint.MaxValue; PeStructErrors++; }
-                            try { FreeSpace = (ulong)peFile.Buff.Length - LastSectionStart; } catch (Exception) { FreeSpace = ulong.MaxValue; PeStructErrors++; }
+                            // Both sums are checked, so a last section ending past the buffer, as in
+                            // a truncated file, gives the MaxValue markers instead of a wrapped value.
+                            try { LastSectionStart = checked(cfgArea.PointerToRawData + cfgArea.SizeOfRawData); } catch (Exception) { LastSectionStart = uint.MaxValue; PeStructErrors++; }
+                            try { FreeSpace = checked((ulong)peFile.Buff.Length - LastSectionStart); } catch (Exception) { FreeSpace = ulong.MaxValue; PeStructErrors++; }
 
                             if (FreeSpace > 0)
                             {
@@ -863,7 +867,7 @@ namespace App.Alerts
                 }
 
                     // The report is only built when the parse reached this point. On an earlier
-                    // exception, records keeps its previous contents.
+                    // exception, records stays empty.
                     BuildRecords();
                     doneEvent.Set();
                 }
@@ -1186,12 +1190,14 @@ namespace App.Alerts
             foreach (IMAGE_SECTION_HEADER imSecHdr in peFyle.ImageSectionHeaders)
             {
                 // Sections with no raw data, or whose data starts at offset 0, exist only in
-                // memory and are skipped.
-                if (imSecHdr.SizeOfRawData == 0u || imSecHdr.PointerToRawData == 0u) { continue; }
+                // memory and are skipped, as are sections that start past the end of a truncated
+                // file. A section running past the end is read up to the end.
+                if (imSecHdr.SizeOfRawData == 0u || imSecHdr.PointerToRawData == 0u || imSecHdr.PointerToRawData >= peFyle.Buff.Length) { continue; }
 
-                byte[] sectionDataDump = new byte[(int)imSecHdr.SizeOfRawData];
+                long available = Math.Min((long)imSecHdr.SizeOfRawData, peFyle.Buff.Length - (long)imSecHdr.PointerToRawData);
+                byte[] sectionDataDump = new byte[available];
 
-                Array.Copy(peFyle.Buff, (long)imSecHdr.PointerToRawData, sectionDataDump, 0, (long)((ulong)imSecHdr.SizeOfRawData));
+                Array.Copy(peFyle.Buff, (long)imSecHdr.PointerToRawData, sectionDataDump, 0, available);
 
                 AssemblyNameFilter.A(sectionDataDump, pattern, uniq);
                 AssemblyNameFilter.a(sectionDataDump, pattern, uniq);

@@ -111,11 +111,12 @@ static class ProcessTreeTools
 	/// <summary>
 	/// Breadth-first walk over one snapshot. The set stops a process from being suspended twice
 	/// across rounds. Children already in the set are still queued so their own descendants are
-	/// reached.
+	/// reached, but each id is queued once per walk, so a parent-ID cycle ends it.
 	/// </summary>
 	private static void SuspendDescendants(int rootId, Dictionary<int, List<int>> childMap, HashSet<int> suspended)
 	{
 		Queue<int> pending = new();
+		HashSet<int> queued = new() { rootId };
 		pending.Enqueue(rootId);
 
 		while (pending.Count > 0)
@@ -128,7 +129,10 @@ static class ProcessTreeTools
 
 			foreach (int childId in children)
 			{
-				pending.Enqueue(childId);
+				if (queued.Add(childId))
+				{
+					pending.Enqueue(childId);
+				}
 				// Skips this process even when it shows up as a descendant.
 				if (childId != Process.GetCurrentProcess().Id && suspended.Add(childId))
 				{

@@ -653,7 +653,7 @@ namespace App.Alerts
         internal const uint SwpNoSize = 1u;
         internal const uint SwpNoMove = 2u;
         internal const uint VmReadFlag = 16u;
-        internal const uint SwpNoZOrder = 2u;
+        internal const uint SwpNoZOrder = 4u;
         /// <summary>
         /// Attribute 20 is the dark-mode id on current Windows builds; early Windows 10 builds
         /// accept only 19.
@@ -682,7 +682,7 @@ namespace App.Alerts
 
         internal enum PROCESS_INFORMATION_CLASS
         {
-            ProcessProtectionLevelInfo = 43
+            ProcessProtectionLevelInfo = 7
         }
 
         /// <summary>

@@ -334,7 +334,7 @@ namespace App.Alerts
                     FileInfoPtr = pWTFileInfo,
                 };
 
-                var actionGuid = GUID_ACTION_GENERIC_CERT_VERIFY;
+                var actionGuid = DRIVER_ACTION_VERIFY;
                 var catTrustStatus = WinVerifyTrust(IntPtr.Zero, ref actionGuid, ref trustData);
                 if (catTrustStatus != 0) return false;
 
@@ -365,7 +365,7 @@ namespace App.Alerts
                         StateAction = WTD_STATEACTION_CLOSE,
                         StateData = trustData.StateData
                     };
-                    var actionGuid = GUID_ACTION_GENERIC_CERT_VERIFY;
+                    var actionGuid = DRIVER_ACTION_VERIFY;
                     WinVerifyTrust(IntPtr.Zero, ref actionGuid, ref closeData);
                 }
             }

@@ -230,7 +230,11 @@ namespace App.Alerts
             {
                 return (SignerStatus.Unavailable, null, null, null, null, StringDecoder.GetString315());
             }
-            if (signerCache.TryGetValue(filePath, out (SignerStatus, string, string, DateTime?, DateTime?, string) value))
+            // The key carries the file's write time and length, so new content at the same path
+            // is checked again.
+            FileInfo file = new(filePath);
+            string cacheKey = filePath + "|" + file.LastWriteTimeUtc.Ticks + "|" + file.Length;
+            if (signerCache.TryGetValue(cacheKey, out (SignerStatus, string, string, DateTime?, DateTime?, string) value))
             {
                 return value;
             }
@@ -239,16 +243,16 @@ namespace App.Alerts
                 string signatureText = SignatureReader.GetSignatureStatus(filePath);
                 if (signatureText.Equals(StringDecoder.GetString316(), StringComparison.OrdinalIgnoreCase))
                 {
-                    X509Certificate2 certificate = new(filePath);
+                    using X509Certificate2 certificate = new(filePath);
                     (SignerStatus, string, string, DateTime?, DateTime?, string) trusted = (SignerStatus.Trusted, certificate.GetNameInfo(X509NameType.SimpleName, false), certificate.Issuer, certificate.NotBefore, certificate.NotAfter, null);
-                    CacheSignerStatus(filePath, trusted);
+                    CacheSignerStatus(cacheKey, trusted);
                     return trusted;
                 }
                 if (signatureText.StartsWith(StringDecoder.GetString317(), StringComparison.OrdinalIgnoreCase) || signatureText.Contains(StringDecoder.GetString318(), StringComparison.OrdinalIgnoreCase))
                 {
-                    X509Certificate2 certificate = new(filePath);
+                    using X509Certificate2 certificate = new(filePath);
                     (SignerStatus, string, string, DateTime?, DateTime?, string) unknownPublisher = (SignerStatus.UnknownPublisher, certificate.GetNameInfo(X509NameType.SimpleName, false), certificate.Issuer, certificate.NotBefore, certificate.NotAfter, StringDecoder.GetString319());
-                    CacheSignerStatus(filePath, unknownPublisher);
+                    CacheSignerStatus(cacheKey, unknownPublisher);
                     return unknownPublisher;
                 }
                 // This catalog check comes before the unsigned-text checks. As a result, a file
@@ -257,29 +261,29 @@ namespace App.Alerts
                 if (SignatureVerifier.IsMicrosoftSigned(filePath, false))
                 {
                     (SignerStatus, string, string, DateTime?, DateTime?, string) catalog = (SignerStatus.MicrosoftCatalog, null, null, null, null, StringDecoder.GetString320());
-                    CacheSignerStatus(filePath, catalog);
+                    CacheSignerStatus(cacheKey, catalog);
                     return catalog;
                 }
                 if (signatureText.Contains(StringDecoder.GetString321(), StringComparison.OrdinalIgnoreCase) || signatureText.Contains(StringDecoder.GetString322(), StringComparison.OrdinalIgnoreCase) || signatureText.Contains(StringDecoder.GetString323(), StringComparison.OrdinalIgnoreCase))
                 {
                     (SignerStatus, string, string, DateTime?, DateTime?, string) unsigned = (SignerStatus.Unsigned, null, null, null, null, StringDecoder.GetString324());
-                    CacheSignerStatus(filePath, unsigned);
+                    CacheSignerStatus(cacheKey, unsigned);
                     return unsigned;
                 }
                 if (signatureText.Contains(StringDecoder.GetString325(), StringComparison.OrdinalIgnoreCase) || signatureText.Contains(StringDecoder.GetString326(), StringComparison.OrdinalIgnoreCase))
                 {
                     (SignerStatus, string, string, DateTime?, DateTime?, string) malformed = (SignerStatus.MalformedSignature, null, null, null, null, StringDecoder.GetString327());
-                    CacheSignerStatus(filePath, malformed);
+                    CacheSignerStatus(cacheKey, malformed);
                     return malformed;
                 }
                 (SignerStatus, string, string, DateTime?, DateTime?, string) unverified = (SignerStatus.Unverified, null, null, null, null, signatureText);
-                CacheSignerStatus(filePath, unverified);
+                CacheSignerStatus(cacheKey, unverified);
                 return unverified;
             }
             catch (Exception exception)
             {
                 (SignerStatus, string, string, DateTime?, DateTime?, string) failed = (SignerStatus.Unverified, null, null, null, null, exception.Message);
-                CacheSignerStatus(filePath, failed);
+                CacheSignerStatus(cacheKey, failed);
                 return failed;
             }
         }

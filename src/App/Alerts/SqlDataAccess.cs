@@ -316,8 +316,8 @@ namespace App.Alerts
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                         // Success means at least one row was changed.
@@ -413,8 +413,8 @@ namespace App.Alerts
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), (value ?? (object)DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1003(), (firstLimit.HasValue ? ((object)firstLimit) : DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1004(), (secondLimit.HasValue ? ((object)secondLimit) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                             // The function returns here, so the update below runs only when a row
@@ -431,8 +431,8 @@ namespace App.Alerts
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                         return sqlCommand.ExecuteNonQuery() > 0;

@@ -222,7 +222,10 @@ public sealed class ThreatMonitor
 			tier = WiperTier.Tier3;
 		}
 
-		stats.Tier = tier;
+		if (tier > stats.Tier)
+		{
+			stats.Tier = tier;
+		}
 	}
 
 	private FileRecord CreateRecord(int processId, string processName, string imagePath)
@@ -319,11 +322,12 @@ public sealed class ThreatMonitor
 			SignerInfo? info = FileInfoCache.Get(record.Size);
 			if (info != null)
 			{
-				if (string.IsNullOrWhiteSpace(record.Comment))
+				// CreateRecord's placeholders count as missing, so the cache fills them.
+				if (string.IsNullOrWhiteSpace(record.Comment) || record.Comment == "C:\\invalid\\path")
 				{
 					record.Comment = info.GetHash() ?? "C:\\invalid\\path";
 				}
-				if (string.IsNullOrWhiteSpace(record.FilePath))
+				if (string.IsNullOrWhiteSpace(record.FilePath) || record.FilePath == "unknown")
 				{
 					record.FilePath = info.GetPath() ?? "unknown";
 				}

@@ -94,11 +94,13 @@ namespace App.Alerts
             // yields no blank trailing lines.
             text = tooltipText?.TrimEnd() ?? string.Empty;
             // File-path text is always re-split and never carries a hash, so the hash actions stay
-            // inactive in this mode.
+            // inactive in this mode. It replaces the parsed lines, so the next alert text is
+            // parsed again even when it is the same as before.
             if (isFilePath)
             {
                 lines = text.Replace(StringDecoder.GetString8(), StringDecoder.Hd()).Split('\n');
                 sha256Hash = null;
+                parsedText = null;
             }
             else if (text != parsedText)
             {
@@ -111,7 +113,13 @@ namespace App.Alerts
             base.Size = B();
             // The region clips the window to the rounded outline, with the same radius of 10 that
             // DrawBorder strokes.
-            base.Region = new Region(CreateRoundedPath(new Rectangle(0, 0, base.Width - 1, base.Height - 1), 10));
+            // The path and the replaced region are released, so repeated calls hold no GDI handles.
+            Region oldRegion = base.Region;
+            using (GraphicsPath outline = CreateRoundedPath(new Rectangle(0, 0, base.Width - 1, base.Height - 1), 10))
+            {
+                base.Region = new Region(outline);
+            }
+            oldRegion?.Dispose();
             PositionAt(location);
             // Show is called only when hidden, so repeated calls just resize, move and repaint the
             // tooltip that is already open.
@@ -384,8 +392,9 @@ namespace App.Alerts
                 };
                 timer.Tick += delegate
                 {
-                    // Stopped on the first tick so it fires once.
+                    // Stopped and released on the first tick so it fires once.
                     timer.Stop();
+                    timer.Dispose();
                     if (base.Visible)
                     {
                         base.TopMost = true;
