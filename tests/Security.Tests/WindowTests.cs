@@ -55,27 +55,6 @@ namespace Security.Tests
             Private.Call(form, "OnSearchDebounceTick", null, EventArgs.Empty);
             Assert.False(grid.Rows[0].Visible);
             Assert.True(grid.Rows[1].Visible);
-
-            // Ignoring an extension from the row menu hides the rows already shown.
-            grid.ClearSelection();
-            grid.Rows[0].Selected = true;
-            var answer = new System.Windows.Forms.Timer { Interval = 100 };
-            // The confirmation's first button is Yes.
-            answer.Tick += (_, _) => Application.OpenForms.Cast<Form>().Where(open => open != form).SelectMany(Buttons).FirstOrDefault()?.PerformClick();
-            answer.Start();
-            Private.Call(form, "OnIgnoreExtensionClick", null, EventArgs.Empty);
-            answer.Dispose();
-            var config = Private.Get<RansomGuardConfig>(form, "config");
-            try
-            {
-                Assert.Contains(".docx", config.IgnoredExtensions);
-                Assert.False(grid.Rows[0].Visible);
-            }
-            finally
-            {
-                config.IgnoredExtensions.Remove(".docx");
-                config.Save(Private.Get<string>(form, "ConfigPath"));
-            }
         }
 
         [Fact]

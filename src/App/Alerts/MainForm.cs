@@ -1369,10 +1369,7 @@ namespace App.Alerts {
             }
             logGrid.ClearSelection();
         }
-        /// <summary>
-        /// A row of an ignored extension or folder, as AddLogRow tests them, or of a trusted
-        /// process, which the monitor drops, is hidden once the ignore lists change.
-        /// </summary>
+        // Rows of an ignored extension or folder, tested as in AddLogRow, or of a trusted process.
         private bool IsIgnoredRow(DataGridViewRow row) {
             var path = row.Cells[StringDecoder.GetString617()].Value?.ToString();
             if (string.IsNullOrWhiteSpace(path)) return false;

@@ -243,14 +243,14 @@ namespace App.Alerts
                 string signatureText = SignatureReader.GetSignatureStatus(filePath);
                 if (signatureText.Equals(StringDecoder.GetString316(), StringComparison.OrdinalIgnoreCase))
                 {
-                    using X509Certificate2 certificate = new(filePath);
+                    X509Certificate2 certificate = new(filePath);
                     (SignerStatus, string, string, DateTime?, DateTime?, string) trusted = (SignerStatus.Trusted, certificate.GetNameInfo(X509NameType.SimpleName, false), certificate.Issuer, certificate.NotBefore, certificate.NotAfter, null);
                     CacheSignerStatus(cacheKey, trusted);
                     return trusted;
                 }
                 if (signatureText.StartsWith(StringDecoder.GetString317(), StringComparison.OrdinalIgnoreCase) || signatureText.Contains(StringDecoder.GetString318(), StringComparison.OrdinalIgnoreCase))
                 {
-                    using X509Certificate2 certificate = new(filePath);
+                    X509Certificate2 certificate = new(filePath);
                     (SignerStatus, string, string, DateTime?, DateTime?, string) unknownPublisher = (SignerStatus.UnknownPublisher, certificate.GetNameInfo(X509NameType.SimpleName, false), certificate.Issuer, certificate.NotBefore, certificate.NotAfter, StringDecoder.GetString319());
                     CacheSignerStatus(cacheKey, unknownPublisher);
                     return unknownPublisher;
