@@ -22,8 +22,8 @@ namespace App.Text
         /// <summary>
         /// The table's bytes are not in the source. A blank table is laid before the first getter
         /// runs: a slot for every accessor (the last is 1455), and ASCII spaces over the whole
-        /// packed run, which ends at 27195 where the last slice in Program.cs ends. Every hidden
-        /// string therefore reads as blanks of its own length.
+        /// packed run, which ends at 27195 where the last slice in StringDecoder.Lookups.cs ends.
+        /// Every hidden string therefore reads as blanks of its own length.
         /// </summary>
         static StringDecoder()
         {
