@@ -117,10 +117,10 @@ namespace Security.Tests
         [Fact]
         public void AfterStopAStartedMonitorRaisesFileEventsAgain()
         {
-            using var monitor = new FileActivityMonitor2();
+            using var monitor = new KernelFileMonitor();
             var seen = new List<string>();
             monitor.FileEvent += (_, e) => seen.Add(e.GetParentPath());
-            monitor.Stop2();
+            monitor.Stop();
             // Kernel tracing is missing here, so Start throws once the pump runs again.
             Record.Exception(() => monitor.Start());
             Private.Get<Channel<ProcessActivityEventArgs>>(monitor, "_fileEvents").Writer.TryWrite(FileEvent(OtherProcess, "/opt/x\\y.exe", "/data\\a.docx"));
@@ -142,7 +142,7 @@ namespace Security.Tests
             Private.Call(monitor, "OnFileEvent", null, FileEvent(processId, processPath, filePath));
         }
 
-        /// <summary>A write event as FileActivityMonitor2 builds it from a kernel callback.</summary>
+        /// <summary>A write event as KernelFileMonitor builds it from a kernel callback.</summary>
         internal static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
         {
             var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };

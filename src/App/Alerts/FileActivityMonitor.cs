@@ -11,13 +11,13 @@ using App.Text;
 namespace App.Alerts
 {
     /// <summary>
-    /// Watches file and rename events from FileActivityMonitor2, filters them through the
+    /// Watches file and rename events from KernelFileMonitor, filters them through the
     /// whitelist, the ignore lists and the dedup windows, and raises FileOperationDetected. It also
     /// forwards ThreatMonitor alerts as ThreatDetected, at most once per key per cooldown.
     /// </summary>
     public class FileActivityMonitor : IDisposable
     {
-        private readonly FileActivityMonitor2 fileMonitor;
+        private readonly KernelFileMonitor fileMonitor;
         private readonly ThreatMonitor threatMonitor;
         private RansomGuard.RansomGuardConfig config;
         private readonly int ownProcessId = Process.GetCurrentProcess().Id;
@@ -76,7 +76,7 @@ namespace App.Alerts
         public FileActivityMonitor(RansomGuard.RansomGuardConfig config)
         {
             this.config = config ?? new RansomGuard.RansomGuardConfig();
-            fileMonitor = new FileActivityMonitor2(false);
+            fileMonitor = new KernelFileMonitor(false);
             threatMonitor = new ThreatMonitor(this.config, this);
             threatMonitor.ThreatDetected += OnThreatDetected;
             fileMonitor.FileEvent += OnFileEvent;
@@ -101,7 +101,7 @@ namespace App.Alerts
 
         public void Stop()
         {
-            fileMonitor.Stop2();
+            fileMonitor.Stop();
         }
 
         public void Dispose()
@@ -416,7 +416,7 @@ namespace App.Alerts
             try
             {
                 // A verification failure is swallowed, so the threat event is still raised.
-                await SignatureVerifier2.VerifyAsync(threat).ConfigureAwait(false);
+                await ReportSignatureVerifier.VerifyAsync(threat).ConfigureAwait(false);
             }
             catch
             {

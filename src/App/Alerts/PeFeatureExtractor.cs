@@ -281,7 +281,7 @@ namespace App.Alerts
                 peFile = new PeFile(filePath);
 
                     // Disposing here ends the PeFile's lifetime inside Analyze. The later null
-                    // check in Dispose2 therefore only guards the field reference.
+                    // check in Dispose therefore only guards the field reference.
                     using (peFile)
                     {
                         Is32Bit = peFile.Is32Bit;
@@ -1252,13 +1252,13 @@ namespace App.Alerts
 
         public void Dispose()
         {
-            Dispose2(true);
+            Dispose(true);
         }
 
         /// <summary>
         /// Safe to call more than once. The disposed flag makes any second call do nothing.
         /// </summary>
-        protected virtual void Dispose2(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposed)
                 return;

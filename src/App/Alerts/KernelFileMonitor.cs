@@ -18,7 +18,7 @@ namespace App.Alerts
     /// is followed by an access on the same handle. Events come from a kernel ETW session and are
     /// raised on a pump task, never on the ETW callback thread.
     /// </summary>
-    public sealed class FileActivityMonitor2 : IDisposable
+    public sealed class KernelFileMonitor : IDisposable
     {
         private const string SessionPrefix = "RansomGuardSession";
 
@@ -62,7 +62,7 @@ namespace App.Alerts
 
         public event EventHandler<ProcessEventArgs> FileRenameEvent;
 
-        public FileActivityMonitor2(bool verbose = false)
+        public KernelFileMonitor(bool verbose = false)
         {
             _verbose = verbose;
             _fileInfoCache = new FileInfoCache();
@@ -99,7 +99,7 @@ namespace App.Alerts
                     throw new ObjectDisposedException(StringDecoder.GetString37());
                 }
 
-                // Stop2 cancels the pump, so a start after it runs a new one.
+                // Stop cancels the pump, so a start after it runs a new one.
                 if (_cts.IsCancellationRequested)
                 {
                     _cts = new CancellationTokenSource();
@@ -144,7 +144,7 @@ namespace App.Alerts
             }
         }
 
-        public void Stop2()
+        public void Stop()
         {
             lock (_sync)
             {
@@ -765,13 +765,13 @@ namespace App.Alerts
 
             try
             {
-                Stop2();
+                Stop();
             }
             catch
             {
             }
 
-            // Set after Stop2, because Stop2 returns early once the monitor is marked disposed.
+            // Set after Stop, because Stop returns early once the monitor is marked disposed.
             _disposed = true;
 
             try
