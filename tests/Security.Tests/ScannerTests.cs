@@ -119,8 +119,8 @@ namespace Security.Tests
             byte[] data = Encoding.ASCII.GetBytes("\0\0hello world\0abc\0hello world\0").Concat(Encoding.Unicode.GetBytes("\0wide text\0")).ToArray();
             var found = new List<string>();
             var seen = new HashSet<string>();
-            AssemblyNameFilter.A(data, found, seen);
-            AssemblyNameFilter.a(data, found, seen);
+            AssemblyNameFilter.CollectAsciiStrings(data, found, seen);
+            AssemblyNameFilter.CollectUnicodeStrings(data, found, seen);
             Assert.Equal("hello world", found[0]);
             Assert.Single(found, "hello world");
             Assert.DoesNotContain("abc", found);

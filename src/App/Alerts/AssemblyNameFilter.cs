@@ -30,8 +30,6 @@ namespace App.Alerts
             return !string.IsNullOrWhiteSpace(name) && SuspiciousNames.Any(suspicious => name.IndexOf(suspicious, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
-        internal static bool A(string functionName) => Matches(functionName);
-
         internal static bool TryResolvePath(int processId, out string path) => PathLookup.TryGetProcessPath(processId, out path);
 
         /// <summary>
@@ -39,7 +37,7 @@ namespace App.Alerts
         /// certificate expiry and issuer. Without withSigner only the hash is filled in. A file
         /// that cannot be read gives the error marker.
         /// </summary>
-        internal static string A(string path, bool withSigner)
+        internal static string GetHashRecord(string path, bool withSigner)
         {
             string hash;
             try
@@ -63,13 +61,13 @@ namespace App.Alerts
         }
 
         /// <summary>Runs of five or more printable ASCII bytes, each kept once in the order found.</summary>
-        internal static void A(byte[] data, List<string> pattern, HashSet<string> uniq)
+        internal static void CollectAsciiStrings(byte[] data, List<string> pattern, HashSet<string> uniq)
         {
             Collect(data, 1, pattern, uniq);
         }
 
         /// <summary>Runs of five or more printable UTF-16LE characters, each kept once in the order found.</summary>
-        internal static void a(byte[] data, List<string> pattern, HashSet<string> uniq)
+        internal static void CollectUnicodeStrings(byte[] data, List<string> pattern, HashSet<string> uniq)
         {
             Collect(data, 2, pattern, uniq);
         }

@@ -28,14 +28,14 @@ namespace App.Alerts
         internal static string PrefixTokenA = StringDecoder.GetString754();
         internal static string PrefixTokenB = StringDecoder.GetString755();
         internal static bool ValidationEnabled = false;
-        internal static string PrefixTokenC = StringDecoder.GetString756();
-        internal static int MaxRetryCount = 5;
-        internal static string ExtensionTokenA = StringDecoder.GetString757();
-        internal static string ExtensionTokenB = StringDecoder.GetString758();
-        internal static string ExtensionTokenC = StringDecoder.GetString759();
-        internal static string ExtensionTokenD = StringDecoder.GetString760();
-        internal static string ExtensionTokenE = StringDecoder.GetString761();
-        internal static string ExtensionTokenF = StringDecoder.GetString762();
+        internal static string ConnectionString = StringDecoder.GetString756();
+        internal static int CommandTimeoutSeconds = 5;
+        internal static string TimestampsTable = StringDecoder.GetString757();
+        internal static string MatchValuesTable = StringDecoder.GetString758();
+        internal static string PageStatsTable = StringDecoder.GetString759();
+        internal static string PagesTable = StringDecoder.GetString760();
+        internal static string KeyedPagesTable = StringDecoder.GetString761();
+        internal static string CachedIdsTable = StringDecoder.GetString762();
         internal static int UpperThreshold = 90;
         internal static int LowerThreshold = -70;
         internal static int NeutralThreshold = 0;
@@ -316,9 +316,9 @@ namespace App.Alerts
             // "x.c.b".
             return TrailingExtensions.Contains(lastExtension) && InnerExtensions.Contains(innerExtension);
         }
-        internal static int GetLargestMagnitudeValue(string key, string name, long pageId)
+        internal static int GetLargestMagnitudeValue(string table, string key, long pageId)
         {
-            var ranges = SqlDataAccess.LoadPageRanges(key, name, pageId);
+            var ranges = SqlDataAccess.LoadPageRanges(table, key, pageId);
             int bestMagnitude = 0;
             int bestValue = 0;
             foreach (var range in ranges)
@@ -332,9 +332,9 @@ namespace App.Alerts
             }
             return bestValue;
         }
-        internal static int LookupValueForKind(string key, string name, long pageId, int kind)
+        internal static int LookupValueForKind(string table, string key, long pageId, int kind)
         {
-            var ranges = SqlDataAccess.LoadPageRanges(key, name, pageId);
+            var ranges = SqlDataAccess.LoadPageRanges(table, key, pageId);
             foreach (var range in ranges)
             {
                 // The first row whose kind matches wins, and later duplicates are ignored. If no
@@ -344,11 +344,11 @@ namespace App.Alerts
             }
             return 0;
         }
-        internal static int ResolveBestValue(string key, string name, long pageId)
+        internal static int ResolveBestValue(string table, string key, long pageId)
         {
             try
             {
-                var ranges = SqlDataAccess.LoadPageRanges(key, name, pageId);
+                var ranges = SqlDataAccess.LoadPageRanges(table, key, pageId);
                 if (!ranges.Any()) return 0;
 
                 int result = 0;
@@ -410,13 +410,13 @@ namespace App.Alerts
                 return 0;
             }
         }
-        internal static int LookupValueByKey(string key, string name, int kind)
+        internal static int LookupValueByKey(string table, string key, int kind)
         {
-            var ranges = SqlDataAccess.LoadRangesByKey(key, name);
+            var ranges = SqlDataAccess.LoadRangesByKey(table, key);
             foreach (var range in ranges)
             {
                 // This is the same first-match rule as LookupValueForKind, but the rows are loaded
-                // by key and name only, without a page id.
+                // by table and key only, without a page id.
                 if (range.Item1 == kind)
                     return range.Item2;
             }

@@ -703,7 +703,7 @@ namespace App.Alerts
                                 {
                                     ImportedFunctionsCount++;
 
-                                    if (AssemblyNameFilter.A(functionName))
+                                    if (AssemblyNameFilter.Matches(functionName))
                                     {
                                         AllSuspiciousApiPaths.Add(functionName);
                                     }
@@ -734,7 +734,7 @@ namespace App.Alerts
                                 {
                                     ExportedFunctionsCount++;
 
-                                    if (AssemblyNameFilter.A(functionName))
+                                    if (AssemblyNameFilter.Matches(functionName))
                                     {
                                         ExportedFunctionsSigsFound.Add(functionName);
                                     }
@@ -1199,8 +1199,8 @@ namespace App.Alerts
 
                 Array.Copy(peFyle.Buff, (long)imSecHdr.PointerToRawData, sectionDataDump, 0, available);
 
-                AssemblyNameFilter.A(sectionDataDump, pattern, uniq);
-                AssemblyNameFilter.a(sectionDataDump, pattern, uniq);
+                AssemblyNameFilter.CollectAsciiStrings(sectionDataDump, pattern, uniq);
+                AssemblyNameFilter.CollectUnicodeStrings(sectionDataDump, pattern, uniq);
             }
            
             return pattern;

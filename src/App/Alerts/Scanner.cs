@@ -368,15 +368,15 @@ namespace App.Alerts
 
             if (mode == 0 || mode == 1)
             {
-                string token = useCache ? FileClassifier.ExtensionTokenC : FileClassifier.ExtensionTokenD;
-                int storedValue = FileClassifier.LookupValueForKind(token, key, fileSize, engineIndex);
+                string table = useCache ? FileClassifier.PageStatsTable : FileClassifier.PagesTable;
+                int storedValue = FileClassifier.LookupValueForKind(table, key, fileSize, engineIndex);
 
                 // A nonzero stored value is a saved verdict. Its sign gives the verdict and its
                 // magnitude the score, and the engine is skipped. For example, -70 gives the
                 // verdict from GetString1369 with Score 70 and Stage -70.
                 if (storedValue != 0)
                 {
-                    var stored = SqlDataAccess.LoadPageTexts(token, key, fileSize);
+                    var stored = SqlDataAccess.LoadPageTexts(table, key, fileSize);
                     DetectionInfo.Verdict = storedValue > 0 ? LookupString1370() : LookupString1369();
                     DetectionInfo.Score = Math.Abs(storedValue);
                     DetectionInfo.Family = stored.Item3 ?? LookupString1371();
@@ -409,12 +409,12 @@ namespace App.Alerts
             }
             else if (mode == 2)
             {
-                string token = FileClassifier.ExtensionTokenE;
-                int storedValue = FileClassifier.LookupValueByKey(token, lookupKey, engineIndex);
+                string table = FileClassifier.KeyedPagesTable;
+                int storedValue = FileClassifier.LookupValueByKey(table, lookupKey, engineIndex);
 
                 if (storedValue != 0)
                 {
-                    var stored = SqlDataAccess.LoadTextsByKey(token, lookupKey);
+                    var stored = SqlDataAccess.LoadTextsByKey(table, lookupKey);
                     DetectionInfo.Verdict = storedValue > 0 ? LookupString1370() : LookupString1369();
                     DetectionInfo.Score = Math.Abs(storedValue);
                     DetectionInfo.Family = stored.Item3 ?? LookupString1371();
@@ -723,10 +723,10 @@ namespace App.Alerts
                     return string.Empty;
                 }
 
-                string hash = AssemblyNameFilter.A(filePath, true);
+                string record = AssemblyNameFilter.GetHashRecord(filePath, true);
 
                 // Handle file error
-                if (hash.Equals(GetString512()))
+                if (record.Equals(GetString512()))
                 {
                     lines.Add(GetString743());
                     lines.Add(GetString515());
@@ -734,61 +734,61 @@ namespace App.Alerts
                     return GetString512();
                 }
 
-                string h = string.Empty;
-                string a = string.Empty;
-                string e = string.Empty;
-                string b = string.Empty;
+                string sha256 = string.Empty;
+                string signer = string.Empty;
+                string issuer = string.Empty;
+                string signatureStatus = string.Empty;
 
-                // A '|'-separated record: field 0 goes to h, 1 to a, 3 to b and 5 to e. Missing
-                // fields stay empty.
-                string[] parts = string.IsNullOrEmpty(hash) ? Array.Empty<string>() : hash.Split(new[] { '|' }, StringSplitOptions.None);
+                // A '|'-separated record: field 0 goes to sha256, 1 to signer, 3 to
+                // signatureStatus and 5 to issuer. Missing fields stay empty.
+                string[] parts = string.IsNullOrEmpty(record) ? Array.Empty<string>() : record.Split(new[] { '|' }, StringSplitOptions.None);
 
                 if (parts.Length != 0)
                 {
-                    h = parts[0];
+                    sha256 = parts[0];
                 }
 
                 if (parts.Length > 1)
                 {
-                    a = parts[1];
+                    signer = parts[1];
                 }
 
                 if (parts.Length > 3)
                 {
-                    b = parts[3];
+                    signatureStatus = parts[3];
                 }
 
                 if (parts.Length > 5)
                 {
-                    e = parts[5];
+                    issuer = parts[5];
                 }
 
-                if (string.IsNullOrEmpty(hash))
+                if (string.IsNullOrEmpty(record))
                 {
                     lines.Add(GetString743());
                     lines.Add(GetString515());
                     lines.Add(GetString746());
                 }
-                else if (b.Equals(GetString316()))
+                else if (signatureStatus.Equals(GetString316()))
                 {
                     lines.Add(GetString743());
                     lines.Add(GetString515());
                     lines.Add(GetString747());
-                    lines.Add(GetString748() + a);
-                    lines.Add(GetString749() + e);
-                    lines.Add(GetString750() + h);
+                    lines.Add(GetString748() + signer);
+                    lines.Add(GetString749() + issuer);
+                    lines.Add(GetString750() + sha256);
                 }
                 else
                 {
                     lines.Add(GetString743());
                     lines.Add(GetString515());
-                    lines.Add(GetString751() + b);
-                    lines.Add(GetString748() + a);
-                    lines.Add(GetString749() + e);
-                    lines.Add(GetString750() + h);
+                    lines.Add(GetString751() + signatureStatus);
+                    lines.Add(GetString748() + signer);
+                    lines.Add(GetString749() + issuer);
+                    lines.Add(GetString750() + sha256);
                 }
 
-                return hash;
+                return record;
             }
             catch (Exception)
             {

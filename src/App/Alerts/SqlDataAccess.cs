@@ -47,11 +47,11 @@ namespace App.Alerts
         {
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
-                    using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString973() + FileClassifier.ExtensionTokenC) + StringDecoder.GetString974(), sqlConnection))
+                    using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString973() + FileClassifier.PageStatsTable) + StringDecoder.GetString974(), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlConnection.Open();
@@ -64,9 +64,9 @@ namespace App.Alerts
                                     // The flag is 1 when either of the first two columns equals 1,
                                     // and 0 only when neither does. For example, (0, 1) gives 1
                                     // and (0, 0) gives 0.
-                                    int item = ((sqlDataReader.GetInt32(0) != 1) && sqlDataReader.GetInt32(1) != 1) ? 0 : 1;
-                                    double item2 = sqlDataReader.GetDouble(2);
-                                    var item3 = new List<Tuple<int, int>>();
+                                    int method = ((sqlDataReader.GetInt32(0) != 1) && sqlDataReader.GetInt32(1) != 1) ? 0 : 1;
+                                    double threshold = sqlDataReader.GetDouble(2);
+                                    var ranges = new List<Tuple<int, int>>();
                                     // A NULL JSON column leaves the range list empty rather than
                                     // null, so callers can always enumerate it.
                                     if (!sqlDataReader.IsDBNull(3))
@@ -75,11 +75,11 @@ namespace App.Alerts
                                         // integer fields, and each object becomes one Tuple. JSON
                                         // "null" deserializes to null and is turned into an empty
                                         // list.
-                                        item3 = (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(3)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()])).ToList() ?? new List<Tuple<int, int>>();
+                                        ranges = (JsonSerializer.Deserialize<List<Dictionary<string, int>>>(sqlDataReader.GetString(3)) ?? new List<Dictionary<string, int>>()).Select(entry => Tuple.Create(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()])).ToList() ?? new List<Tuple<int, int>>();
                                     }
                                     // Only the first row is used; the loop returns on its first
                                     // pass.
-                                    return (item, item2, item3);
+                                    return (method, threshold, ranges);
                                 }
                             }
                             return (-1, -1d, new List<Tuple<int, int>>());
@@ -106,14 +106,14 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     // The table name is placed into the format string only after the identifier
                     // check above.
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString979(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -145,12 +145,12 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString980(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString981(), key);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
                         {
@@ -186,12 +186,12 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString982(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -223,12 +223,12 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString983(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString981(), key);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
                         {
@@ -255,17 +255,17 @@ namespace App.Alerts
         {
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     // The same table name is used for both the read and the update below, so both
                     // statements touch the same row.
-                    string text = FileClassifier.ExtensionTokenC;
-                    string cmdText = string.Format(StringDecoder.GetString979(), text);
-                    string text2 = null;
+                    string table = FileClassifier.PageStatsTable;
+                    string cmdText = string.Format(StringDecoder.GetString979(), table);
+                    string storedJson = null;
                     using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -278,29 +278,29 @@ namespace App.Alerts
                             }
                             if (!sqlDataReader.IsDBNull(0))
                             {
-                                text2 = sqlDataReader.GetString(0);
+                                storedJson = sqlDataReader.GetString(0);
                             }
                         }
                     }
                     // New ranges come first and stored ranges are appended after them. The stored
                     // JSON is rewritten in that order.
                     List<Pair<int, int>> collection = ranges.Select(range => new Pair<int, int>(range.Item1, range.Item2)).ToList();
-                    if (text2 != null)
+                    if (storedJson != null)
                     {
                         // Collects the first value of each stored range, so incoming ranges can be
                         // matched against them by their first value alone.
-                        List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        List<int> storedStarts = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                                       select entry[StringDecoder.LookupString1435()]).ToList();
                         // Rejects the whole save if even one incoming first value already exists.
                         // For example, stored starts {3, 9} with incoming starts {5, 9} returns
                         // false, and nothing is written.
-                        if (ranges.Select(range => range.Item1).ToList().Any((int id) => WhitelistedUsers.Contains(id)))
+                        if (ranges.Select(range => range.Item1).ToList().Any((int id) => storedStarts.Contains(id)))
                         {
                             return false;
                         }
                         // The stored JSON is parsed a second time here to take both fields of each
                         // entry.
-                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                             select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     // Pair is serialized rather than Tuple, so the property names written here
@@ -309,10 +309,10 @@ namespace App.Alerts
 
                     // Besides the merged JSON, the update sends the two value objects and the
                     // comment. Only the comment is mapped from null to DBNull here.
-                    cmdText = string.Format(StringDecoder.GetString984(), text);
+                    cmdText = string.Format(StringDecoder.GetString984(), table);
                     using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
@@ -343,58 +343,58 @@ namespace App.Alerts
         {
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
-                    string text = FileClassifier.ExtensionTokenD;
-                    string cmdText = string.Format(StringDecoder.GetString979(), text);
-                    string text2 = null;
+                    string table = FileClassifier.PagesTable;
+                    string cmdText = string.Format(StringDecoder.GetString979(), table);
+                    string storedJson = null;
                     // Records whether a row exists, separately from whether its JSON is NULL. An
                     // existing row with NULL JSON still goes down the update path.
-                    bool flag = false;
+                    bool rowExists = false;
                     using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
                         {
                             if (sqlDataReader.Read())
                             {
-                                flag = true;
+                                rowExists = true;
                                 if (!sqlDataReader.IsDBNull(0))
                                 {
-                                    text2 = sqlDataReader.GetString(0);
+                                    storedJson = sqlDataReader.GetString(0);
                                 }
                             }
                         }
                     }
                     List<Pair<int, int>> collection = ranges.Select(range => new Pair<int, int>(range.Item1, range.Item2)).ToList();
                     // Merging only happens when a row exists and its JSON is not NULL.
-                    if (flag && text2 != null)
+                    if (rowExists && storedJson != null)
                     {
-                        List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        List<int> storedStarts = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                                       select entry[StringDecoder.LookupString1435()]).ToList();
                         // Unlike SavePageRanges, this refuses only when every incoming first value
                         // is already stored. For example, stored {3, 9} with incoming {5, 9}
                         // proceeds, while incoming {9} returns false. An empty ranges list also
                         // returns false here, because All over an empty sequence is true.
-                        if (ranges.Select(range => range.Item1).ToList().All((int id) => WhitelistedUsers.Contains(id)))
+                        if (ranges.Select(range => range.Item1).ToList().All((int id) => storedStarts.Contains(id)))
                         {
                             return false;
                         }
-                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                             select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     string value = JsonSerializer.Serialize(collection);
                     // The insert path sends every column. Null or empty texts are replaced with
                     // the same fixed default string, and null nullable ints or the timestamp are
                     // sent as DBNull.
-                    if (!flag)
+                    if (!rowExists)
                     {
-                        using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString989(), text), sqlConnection))
+                        using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString989(), table), sqlConnection))
                         {
-                            sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                            sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString990(), kind);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString991(), (parentId.HasValue ? ((object)parentId) : ((object)DBNull.Value)));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString992(), level);
@@ -425,9 +425,9 @@ namespace App.Alerts
 
                     // The update only rewrites the JSON, the two value objects and the comment.
                     // The other insert fields stay as they were first stored.
-                    using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString984(), text), sqlConnection))
+                    using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString984(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
@@ -457,49 +457,49 @@ namespace App.Alerts
         {
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
-                    string text = FileClassifier.ExtensionTokenE;
-                    string cmdText = string.Format(StringDecoder.GetString980(), text);
-                    string text2 = null;
-                    bool flag = false;
+                    string table = FileClassifier.KeyedPagesTable;
+                    string cmdText = string.Format(StringDecoder.GetString980(), table);
+                    string storedJson = null;
+                    bool rowExists = false;
                     using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString981(), key);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
                         {
                             if (sqlDataReader.Read())
                             {
-                                flag = true;
+                                rowExists = true;
                                 if (!sqlDataReader.IsDBNull(0))
                                 {
-                                    text2 = sqlDataReader.GetString(0);
+                                    storedJson = sqlDataReader.GetString(0);
                                 }
                             }
                         }
                     }
                     List<Pair<int, int>> collection = ranges.Select(range => new Pair<int, int>(range.Item1, range.Item2)).ToList();
-                    if (flag && text2 != null)
+                    if (rowExists && storedJson != null)
                     {
-                        List<int> WhitelistedUsers = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        List<int> storedStarts = (from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                                       select entry[StringDecoder.LookupString1435()]).ToList();
                         // Same all-already-present rule as SavePage, so an empty ranges list
                         // against non-NULL stored JSON returns false.
-                        if (ranges.Select(range => range.Item1).ToList().All((int id) => WhitelistedUsers.Contains(id)))
+                        if (ranges.Select(range => range.Item1).ToList().All((int id) => storedStarts.Contains(id)))
                         {
                             return false;
                         }
-                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(text2) ?? new List<Dictionary<string, int>>()
+                        collection.AddRange(from entry in JsonSerializer.Deserialize<List<Dictionary<string, int>>>(storedJson) ?? new List<Dictionary<string, int>>()
                                             select new Pair<int, int>(entry[StringDecoder.LookupString1435()], entry[StringDecoder.LookupString1436()]));
                     }
                     string value = JsonSerializer.Serialize(collection);
-                    if (!flag)
+                    if (!rowExists)
                     {
-                        using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1005(), text), sqlConnection))
+                        using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1005(), table), sqlConnection))
                         {
-                            sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                            sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1006(), enabled);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1007(), active);
                             // An empty key is replaced by the default string on insert. The lookup
@@ -530,9 +530,9 @@ namespace App.Alerts
                         }
                     }
 
-                    using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1012(), text), sqlConnection))
+                    using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1012(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString981(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
@@ -566,12 +566,12 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1013(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -614,14 +614,14 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
                     // The second format argument is a SQL fragment chosen by the direction, so
                     // both the table name and the fragment become part of the command text.
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1014(), table, increase ? StringDecoder.GetString1016() : StringDecoder.GetString1015()), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         // Zero affected rows means no matching row, and the read-back is skipped.
@@ -635,7 +635,7 @@ namespace App.Alerts
                     // another writer can change the row between the update and this read.
                     using (SqlCommand sqlCommand = new SqlCommand(string.Format(StringDecoder.GetString1013(), table), sqlConnection))
                     {
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -690,7 +690,7 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
 
@@ -755,7 +755,7 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
 
@@ -817,7 +817,7 @@ namespace App.Alerts
 
             try
             {
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 {
                     sqlConnection.Open();
 
@@ -884,20 +884,20 @@ namespace App.Alerts
             {
                 // A null key makes TryGetValue throw ArgumentNullException, and the catch turns
                 // that into -1.
-                if (cachedIds.TryGetValue(key, out int cacheProvValue))
+                if (cachedIds.TryGetValue(key, out int cachedId))
                 {
-                    return cacheProvValue;
+                    return cachedId;
                 }
 
                 else
                 {
-                    int num = 0;
+                    int id = 0;
 
-                    using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
-                    using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString1042() + FileClassifier.ExtensionTokenF) + StringDecoder.GetString1043(), sqlConnection))
+                    using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
+                    using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString1042() + FileClassifier.CachedIdsTable) + StringDecoder.GetString1043(), sqlConnection))
                     {
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1044(), key);
-                        sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                        sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
 
                         sqlConnection.Open();
                         using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
@@ -910,7 +910,7 @@ namespace App.Alerts
                                 {
                                     // The value is taken from the second column of the result, not
                                     // the first.
-                                    num = sqlDataReader.GetInt32(1);
+                                    id = sqlDataReader.GetInt32(1);
                                 }
                             }
                         }
@@ -918,8 +918,8 @@ namespace App.Alerts
 
                     // TryAdd keeps whichever value arrived first if two threads miss at the same
                     // time.
-                    cachedIds.TryAdd(key, num);
-                    return num;
+                    cachedIds.TryAdd(key, id);
+                    return id;
                 }
             }
             catch (Exception)
@@ -942,11 +942,11 @@ namespace App.Alerts
             try
             {
 
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
-                using (SqlCommand sqlCommand = new SqlCommand(StringDecoder.GetString1045() + column + StringDecoder.GetString1046() + FileClassifier.ExtensionTokenB + StringDecoder.GetString1047(), sqlConnection))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
+                using (SqlCommand sqlCommand = new SqlCommand(StringDecoder.GetString1045() + column + StringDecoder.GetString1046() + FileClassifier.MatchValuesTable + StringDecoder.GetString1047(), sqlConnection))
                 {
                     sqlCommand.Connection = sqlConnection;
-                    sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                    sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                     sqlConnection.Open();
 
                     sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1048(), firstKey);
@@ -990,11 +990,11 @@ namespace App.Alerts
                 // settings.
                 DateTime retDate = DateTime.Parse(StringDecoder.GetString1050(), CultureInfo.InvariantCulture);
 
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
-                using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString1051() + FileClassifier.ExtensionTokenA) + StringDecoder.GetString1052(), sqlConnection))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
+                using (SqlCommand sqlCommand = new SqlCommand((StringDecoder.GetString1051() + FileClassifier.TimestampsTable) + StringDecoder.GetString1052(), sqlConnection))
                 {
                     sqlCommand.Connection = sqlConnection;
-                    sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                    sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                     sqlConnection.Open();
 
                     sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1053(), firstKey);
@@ -1034,15 +1034,15 @@ namespace App.Alerts
                 // swallows.
                 string cmdText = string.Format(
                 CultureInfo.InvariantCulture,
-                (StringDecoder.GetString1055() + FileClassifier.ExtensionTokenA) + StringDecoder.GetString1056(),
+                (StringDecoder.GetString1055() + FileClassifier.TimestampsTable) + StringDecoder.GetString1056(),
                 Array.Empty<object>()
                 );
 
-                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.PrefixTokenC))
+                using (SqlConnection sqlConnection = new SqlConnection(FileClassifier.ConnectionString))
                 using (SqlCommand sqlCommand = new SqlCommand(cmdText))
                 {
                     sqlCommand.Connection = sqlConnection;
-                    sqlCommand.CommandTimeout = FileClassifier.MaxRetryCount;
+                    sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                     sqlConnection.Open();
 
                     sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1053(), firstKey);
