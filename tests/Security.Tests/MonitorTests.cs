@@ -117,7 +117,7 @@ namespace Security.Tests
         [Fact]
         public void AfterStopAStartedMonitorRaisesFileEventsAgain()
         {
-            using var monitor = new KernelFileMonitor();
+            using var monitor = new FileActivityMonitor2();
             var seen = new List<string>();
             monitor.FileEvent += (_, e) => seen.Add(e.GetParentPath());
             monitor.Stop();
@@ -142,7 +142,7 @@ namespace Security.Tests
             Private.Call(monitor, "OnFileEvent", null, FileEvent(processId, processPath, filePath));
         }
 
-        /// <summary>A write event as KernelFileMonitor builds it from a kernel callback.</summary>
+        /// <summary>A write event as FileActivityMonitor2 builds it from a kernel callback.</summary>
         internal static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
         {
             var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };

@@ -35,7 +35,7 @@ namespace Security.Tests
         {
             using var form = new MainForm(true);
             var monitor = Private.Get<FileActivityMonitor>(form, "monitor");
-            var events = Private.Get<Channel<ProcessActivityEventArgs>>(Private.Get<KernelFileMonitor>(monitor, "fileMonitor"), "_fileEvents");
+            var events = Private.Get<Channel<ProcessActivityEventArgs>>(Private.Get<FileActivityMonitor2>(monitor, "fileMonitor"), "_fileEvents");
             events.Writer.TryWrite(MonitorTests.FileEvent(5150, "/opt/apps\\notepad.exe", "/home/bob\\report.docx"));
             events.Writer.TryWrite(MonitorTests.FileEvent(5151, "/opt/apps\\paint.exe", "/home/bob\\cat.png"));
             var incoming = Private.Get<ConcurrentQueue<SignerEventArgs>>(form, "incomingEvents");

@@ -54,7 +54,7 @@ namespace App.Alerts
             {
                 return hash;
             }
-            var (status, subject, issuer, _, validTo, reason) = ReportSignatureVerifier.GetSignerStatus(path);
+            var (status, subject, issuer, _, validTo, reason) = SignatureVerifier2.GetSignerStatus(path);
             // A trusted signature carries no reason, so it is written as the reader's trusted text.
             string statusText = status == SignerStatus.Trusted ? StringDecoder.GetString316() : reason;
             return string.Join("|", hash, subject, status, statusText, validTo?.ToString("u"), issuer);

@@ -16,7 +16,6 @@ namespace App.Alerts
     /// </summary>
     internal class ChatClient : IDisposable {
         internal async Task<string> CompleteAsync(ChatRequest request) {
-            ChatClient owner = this;
             // WhenWritingNull omits unset Temperature, MaxTokens and TopP, and a null FilePath or
             // Extension. The int and bool fields are always sent, as 0 or false when not set.
             System.Text.Json.JsonSerializerOptions options = new JsonSerializerOptions
@@ -28,16 +27,15 @@ namespace App.Alerts
             HttpContent content = new StringContent(System.Text.Json.JsonSerializer.Serialize(request, options), Encoding.UTF8, StringDecoder.nm());
             try
             {
-                HttpResponseMessage httpResponseMessage = await owner.httpClient.PostAsync(owner.endpoint, content);
-                HttpResponseMessage httpResponseMessage2 = httpResponseMessage;
+                HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(endpoint, content);
                 // The body is read before the status check so that an error response's body can go
                 // into the exception message.
-                string responseJson = await httpResponseMessage2.Content.ReadAsStringAsync();
-                if (!httpResponseMessage2.IsSuccessStatusCode)
+                string responseJson = await httpResponseMessage.Content.ReadAsStringAsync();
+                if (!httpResponseMessage.IsSuccessStatusCode)
                 {
                     // The status is shown as its number, for example 404, followed by the raw
                     // response body.
-                    string message = StringDecoder.nN() + (int)httpResponseMessage2.StatusCode + StringDecoder.GetString7() + responseJson;
+                    string message = StringDecoder.nN() + (int)httpResponseMessage.StatusCode + StringDecoder.GetString7() + responseJson;
                     throw new Exception(message);
                 }
                 // Default options make matching case-sensitive against the JsonPropertyName names.

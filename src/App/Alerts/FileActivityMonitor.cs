@@ -11,13 +11,13 @@ using App.Text;
 namespace App.Alerts
 {
     /// <summary>
-    /// Watches file and rename events from KernelFileMonitor, filters them through the
+    /// Watches file and rename events from FileActivityMonitor2, filters them through the
     /// whitelist, the ignore lists and the dedup windows, and raises FileOperationDetected. It also
     /// forwards ThreatMonitor alerts as ThreatDetected, at most once per key per cooldown.
     /// </summary>
     public class FileActivityMonitor : IDisposable
     {
-        private readonly KernelFileMonitor fileMonitor;
+        private readonly FileActivityMonitor2 fileMonitor;
         private readonly ThreatMonitor threatMonitor;
         private RansomGuard.RansomGuardConfig config;
         private readonly int ownProcessId = Process.GetCurrentProcess().Id;
@@ -76,7 +76,7 @@ namespace App.Alerts
         public FileActivityMonitor(RansomGuard.RansomGuardConfig config)
         {
             this.config = config ?? new RansomGuard.RansomGuardConfig();
-            fileMonitor = new KernelFileMonitor(false);
+            fileMonitor = new FileActivityMonitor2(false);
             threatMonitor = new ThreatMonitor(this.config, this);
             threatMonitor.ThreatDetected += OnThreatDetected;
             fileMonitor.FileEvent += OnFileEvent;
@@ -416,7 +416,7 @@ namespace App.Alerts
             try
             {
                 // A verification failure is swallowed, so the threat event is still raised.
-                await ReportSignatureVerifier.VerifyAsync(threat).ConfigureAwait(false);
+                await SignatureVerifier2.VerifyAsync(threat).ConfigureAwait(false);
             }
             catch
             {
@@ -1110,7 +1110,7 @@ namespace App.Alerts
 
         /// <summary>
         /// Tính toán Shannon Entropy của file để phát hiện mã hóa.
-        /// OPTIMIZED: Đọc 3 đoạn phân bố đều (Head, Mid, Tail) và dùng Stack allocation.
+        /// Đọc 3 đoạn phân bố đều (Head, Mid, Tail) và dùng Stack allocation.
         /// </summary>
         public double CalculateEntropy(string filePath)
         {
@@ -1137,26 +1137,23 @@ namespace App.Alerts
                         return CalculateShannon(smallData, n);
                     }
 
-                    // 1. Thu thập mẫu đa điểm (Head, Mid, Tail) để tránh bỏ sót mã hóa một phần
+                    // Thu thập mẫu đa điểm (Head, Mid, Tail) để tránh bỏ sót mã hóa một phần
                     byte[] buffer = new byte[24576]; // 3 * 8192
                     int offset = 0;
                     
                     // Đoạn đầu
                     stream.Position = 0;
-                    int r1 = stream.Read(buffer, offset, 8192);
-                    offset += r1;
+                    offset += stream.Read(buffer, offset, 8192);
 
                     // Đoạn giữa
                     long midPos = Math.Max(0, length / 2 - 4096);
                     stream.Position = midPos;
-                    int r2 = stream.Read(buffer, offset, 8192);
-                    offset += r2;
+                    offset += stream.Read(buffer, offset, 8192);
 
                     // Đoạn cuối
                     long tailPos = Math.Max(0, length - 8192);
                     stream.Position = tailPos;
-                    int r3 = stream.Read(buffer, offset, 8192);
-                    offset += r3;
+                    offset += stream.Read(buffer, offset, 8192);
 
                     if (offset <= 0) return 0;
 
@@ -1176,14 +1173,14 @@ namespace App.Alerts
         /// </summary>
         private static double CalculateShannon(byte[] data, int length)
         {
-            // 2. Tối ưu hóa bộ nhớ bằng Stack
+            // Tối ưu hóa bộ nhớ bằng Stack
             Span<int> counts = stackalloc int[256];
             for (int i = 0; i < length; i++)
             {
                 counts[data[i]]++;
             }
 
-            // 3. Tính Shannon Entropy
+            // Tính Shannon Entropy
             double entropy = 0;
             double total = length;
 

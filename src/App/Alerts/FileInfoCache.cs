@@ -182,7 +182,7 @@ public sealed class FileInfoCache
         }
         // Only the status, the publisher and the note from the verifier are kept. IsSigned is
         // derived from a substring match in the note.
-        var (signerStatus, publisher, _, _, _, note) = ReportSignatureVerifier.GetSignerStatus(entry.GetHash());
+        var (signerStatus, publisher, _, _, _, note) = SignatureVerifier2.GetSignerStatus(entry.GetHash());
         entry.SetStatus(signerStatus);
         entry.SetPublisher(publisher);
         entry.SetNote(note);

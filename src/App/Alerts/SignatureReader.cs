@@ -5,7 +5,7 @@ namespace App.Alerts
 {
     /// <summary>
     /// Checks a file's embedded Authenticode signature with WinVerifyTrust and answers with the
-    /// status text that ReportSignatureVerifier.GetSignerStatus sorts into a SignerStatus.
+    /// status text that SignatureVerifier2.GetSignerStatus sorts into a SignerStatus.
     /// </summary>
     internal static class SignatureReader
     {

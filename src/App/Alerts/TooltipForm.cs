@@ -159,8 +159,7 @@ namespace App.Alerts
             {
                 return;
             }
-            string[] array = lines;
-            foreach (string line in array)
+            foreach (string line in lines)
             {
                 string trimmed = line.Trim();
                 if (trimmed.StartsWith(StringDecoder.Gu(), StringComparison.OrdinalIgnoreCase))

@@ -12,7 +12,7 @@ namespace App.Alerts
     /// Fills a ScanReport with path, hash, signer details and a tag. Hash results and signer
     /// results sit in two separate bounded caches, both keyed by path with case ignored.
     /// </summary>
-    public static class ReportSignatureVerifier
+    public static class SignatureVerifier2
     {
         private static readonly ConcurrentDictionary<string, string> hashCache =
             new(StringComparer.OrdinalIgnoreCase);

@@ -18,7 +18,7 @@ namespace App.Alerts
     /// is followed by an access on the same handle. Events come from a kernel ETW session and are
     /// raised on a pump task, never on the ETW callback thread.
     /// </summary>
-    public sealed class KernelFileMonitor : IDisposable
+    public sealed class FileActivityMonitor2 : IDisposable
     {
         private const string SessionPrefix = "RansomGuardSession";
 
@@ -62,7 +62,7 @@ namespace App.Alerts
 
         public event EventHandler<ProcessEventArgs> FileRenameEvent;
 
-        public KernelFileMonitor(bool verbose = false)
+        public FileActivityMonitor2(bool verbose = false)
         {
             _verbose = verbose;
             _fileInfoCache = new FileInfoCache();
