@@ -31,7 +31,7 @@ namespace Security.Tests
         {
             using var monitor = new FileActivityMonitor(new RansomGuardConfig());
             var seen = new List<string>();
-            monitor.FileOperationDetected += (_, e) => seen.Add(e.GetSignerName());
+            monitor.FileOperationDetected += (_, e) => seen.Add(e.GetFilePath());
             const string tool = "/opt/my tools\\tool.exe";
 
             Raise(monitor, tool, "/data\\ignored\\a.docx");
@@ -119,7 +119,7 @@ namespace Security.Tests
         {
             using var monitor = new FileActivityMonitor2();
             var seen = new List<string>();
-            monitor.FileEvent += (_, e) => seen.Add(e.GetParentPath());
+            monitor.FileEvent += (_, e) => seen.Add(e.GetFilePath());
             monitor.Stop();
             // Kernel tracing is missing here, so Start throws once the pump runs again.
             Record.Exception(() => monitor.Start());
@@ -145,10 +145,10 @@ namespace Security.Tests
         /// <summary>A write event as FileActivityMonitor2 builds it from a kernel callback.</summary>
         internal static ProcessActivityEventArgs FileEvent(int processId, string processPath, string filePath)
         {
-            var args = new ProcessActivityEventArgs { ProcessName = processPath, FilePath = Path.GetFileName(processPath) };
+            var args = new ProcessActivityEventArgs { ProcessPath = processPath, ProcessName = Path.GetFileName(processPath) };
             args.SetProcessId(processId);
-            args.SetParentPath(filePath);
-            args.SetCommandLine("Write");
+            args.SetFilePath(filePath);
+            args.SetOperation("Write");
             return args;
         }
     }

@@ -90,7 +90,7 @@ internal sealed class BackgroundLoader : IDisposable
 
             // Counts as resolved only when the hash text is non-blank and contains a backslash;
             // anything else keeps the loop polling.
-            bool resolved = !string.IsNullOrWhiteSpace(snapshot.GetHash()) && snapshot.GetHash().Contains('\\');
+            bool resolved = !string.IsNullOrWhiteSpace(snapshot.GetImagePath()) && snapshot.GetImagePath().Contains('\\');
             bool enabled = snapshot.GetIsEnabled();
 
             // An entry that is resolved or disabled is dispatched at once; otherwise polling

@@ -426,8 +426,8 @@ namespace App.Alerts
         }
         private void OnFileEvent(object sender, ProcessActivityEventArgs args)
         {
-            // When normalization returns null, the raw parent path is used instead.
-            string path = NormalizeDevicePath(args.GetParentPath()) ?? args.GetParentPath();
+            // When normalization returns null, the raw file path is used instead.
+            string path = NormalizeDevicePath(args.GetFilePath()) ?? args.GetFilePath();
             try
             {
                 // Process ids 0 through 4 and this process's own id are never reported.
@@ -447,10 +447,10 @@ namespace App.Alerts
                 }
                 // A missing process path, or one without a backslash, is replaced by the cached
                 // value for this process id, but only if that value contains a backslash.
-                string processPath = args.ProcessName ?? StringDecoder.GetString29();
+                string processPath = args.ProcessPath ?? StringDecoder.GetString29();
                 if (string.IsNullOrWhiteSpace(processPath) || !processPath.Contains('\\'))
                 {
-                    string cachedPath = FileInfoCache.Get(args.GetProcessId())?.GetHash();
+                    string cachedPath = FileInfoCache.Get(args.GetProcessId())?.GetImagePath();
                     if (cachedPath != null && cachedPath.Contains('\\'))
                     {
                         processPath = cachedPath;
@@ -485,14 +485,14 @@ namespace App.Alerts
                         return;
                     }
                 }
-                // FilePath is used as the process name. When it is null, the file name of
-                // ProcessName is used, and after that the fallback string.
-                string nameCandidate = args.FilePath;
+                // ProcessName is used as the process name. When it is null, the file name of
+                // ProcessPath is used, and after that the fallback string.
+                string nameCandidate = args.ProcessName;
                 if (nameCandidate == null)
                 {
-                    if (!string.IsNullOrWhiteSpace(args.ProcessName))
+                    if (!string.IsNullOrWhiteSpace(args.ProcessPath))
                     {
-                        nameCandidate = System.IO.Path.GetFileName(args.ProcessName);
+                        nameCandidate = System.IO.Path.GetFileName(args.ProcessPath);
                     }
                     else
                     {
@@ -506,11 +506,11 @@ namespace App.Alerts
                 string processName = nameCandidate;
                 // Activity is recorded before the dedup checks, so ThreatMonitor sees every event
                 // that passed the filters, including the duplicates suppressed below.
-                this.threatMonitor.RecordActivity(args.GetProcessId(), processName, processPath, path, args.CatalogVerifier());
+                this.threatMonitor.RecordActivity(args.GetProcessId(), processName, processPath, path, args.GetOperation());
                 // Writes are deduplicated per path for 5 s at every level. Other operations are
                 // deduplicated per process, operation and path for 500 ms, except at level 2.
-                bool isWrite = args.CatalogVerifier().Equals(StringDecoder.GetString18(), StringComparison.OrdinalIgnoreCase) || args.CatalogVerifier().Equals(StringDecoder.GetString19(), StringComparison.OrdinalIgnoreCase);
-                if (level != 2 && !isWrite && this.IsDuplicateEvent(args.GetProcessId(), args.CatalogVerifier(), path))
+                bool isWrite = args.GetOperation().Equals(StringDecoder.GetString18(), StringComparison.OrdinalIgnoreCase) || args.GetOperation().Equals(StringDecoder.GetString19(), StringComparison.OrdinalIgnoreCase);
+                if (level != 2 && !isWrite && this.IsDuplicateEvent(args.GetProcessId(), args.GetOperation(), path))
                 {
                     return;
                 }
@@ -527,13 +527,13 @@ namespace App.Alerts
                 }
 
                 SignerEventArgs eventArgs = new SignerEventArgs();
-                eventArgs.SetSignerName(path);
-                eventArgs.SetSignerIssuer(PathNormalizer.Normalize(args.CatalogVerifier()));
-                eventArgs.SetErrorCode(args.GetProcessId());
-                eventArgs.Thumbprint = PathNormalizer.Normalize(processName);
-                eventArgs.Subject = PathNormalizer.Normalize(processPath);
+                eventArgs.SetFilePath(path);
+                eventArgs.SetOperation(PathNormalizer.Normalize(args.GetOperation()));
+                eventArgs.SetProcessId(args.GetProcessId());
+                eventArgs.ProcessName = PathNormalizer.Normalize(processName);
+                eventArgs.ProcessPath = PathNormalizer.Normalize(processPath);
                 eventArgs.SetCheckedAt(DateTime.Now);
-                eventArgs.SetDetails(System.IO.Path.GetExtension(path)?.ToLowerInvariant() ?? string.Empty);
+                eventArgs.SetExtension(System.IO.Path.GetExtension(path)?.ToLowerInvariant() ?? string.Empty);
                 eventHandler(this, eventArgs);
             }
             catch
@@ -546,10 +546,10 @@ namespace App.Alerts
             {
                 return;
             }
-            // GetProcessPath carries the new path and GetProcessName the old one. Swapping them
+            // GetNewPath carries the new path and GetOldPath the old one. Swapping them
             // would reverse the "old to new" text built below.
-            string newPath = NormalizeDevicePath(args.GetProcessPath());
-            string oldPath = NormalizeDevicePath(args.GetProcessName());
+            string newPath = NormalizeDevicePath(args.GetNewPath());
+            string oldPath = NormalizeDevicePath(args.GetOldPath());
             if (string.IsNullOrWhiteSpace(newPath) || string.IsNullOrWhiteSpace(oldPath))
             {
                 return;
@@ -562,10 +562,10 @@ namespace App.Alerts
             }
             try
             {
-                string processPath = args.Arguments ?? StringDecoder.GetString29();
+                string processPath = args.ProcessPath ?? StringDecoder.GetString29();
                 if (string.IsNullOrWhiteSpace(processPath) || !processPath.Contains('\\'))
                 {
-                    string cachedPath = FileInfoCache.Get(args.GetProcessId())?.GetHash();
+                    string cachedPath = FileInfoCache.Get(args.GetProcessId())?.GetImagePath();
                     if (cachedPath != null && cachedPath.Contains('\\'))
                     {
                         processPath = cachedPath;
@@ -591,7 +591,7 @@ namespace App.Alerts
                         return;
                     }
                 }
-                string processName = args.CommandLine ?? StringDecoder.GetString29();
+                string processName = args.ProcessName ?? StringDecoder.GetString29();
                 // When both names already carry a suspicious extension, the rename is skipped
                 // unless the level is 2.
                 if (level != 2 && this.HasSuspiciousExtension(newPath) && this.HasSuspiciousExtension(oldPath))
@@ -612,13 +612,13 @@ namespace App.Alerts
                 }
 
                 SignerEventArgs eventArgs = new SignerEventArgs();
-                eventArgs.SetSignerName(oldPath + StringDecoder.GetString30() + newPath);
-                eventArgs.SetSignerIssuer(PathNormalizer.Normalize(StringDecoder.GetString20()));
-                eventArgs.SetErrorCode(args.GetProcessId());
-                eventArgs.Thumbprint = PathNormalizer.Normalize(processName);
-                eventArgs.Subject = PathNormalizer.Normalize(processPath);
+                eventArgs.SetFilePath(oldPath + StringDecoder.GetString30() + newPath);
+                eventArgs.SetOperation(PathNormalizer.Normalize(StringDecoder.GetString20()));
+                eventArgs.SetProcessId(args.GetProcessId());
+                eventArgs.ProcessName = PathNormalizer.Normalize(processName);
+                eventArgs.ProcessPath = PathNormalizer.Normalize(processPath);
                 eventArgs.SetCheckedAt(DateTime.Now);
-                eventArgs.SetDetails(Path.GetExtension(newPath)?.ToLowerInvariant() ?? string.Empty);
+                eventArgs.SetExtension(Path.GetExtension(newPath)?.ToLowerInvariant() ?? string.Empty);
                 eventHandler(this, eventArgs);
             }
             catch

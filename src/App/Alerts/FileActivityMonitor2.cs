@@ -431,12 +431,12 @@ namespace App.Alerts
             {
                 ProcessEventArgs renameArgs = new ProcessEventArgs();
                 renameArgs.SetProcessId(data.ProcessID);
-                renameArgs.CommandLine = process.ProcessName;
-                renameArgs.Arguments = process.ImagePath;
+                renameArgs.ProcessName = process.ProcessName;
+                renameArgs.ProcessPath = process.ImagePath;
                 // The old name comes from the rename event and the new name from this access on
                 // the same handle.
-                renameArgs.SetProcessName(oldName);
-                renameArgs.SetProcessPath(data.FileName);
+                renameArgs.SetOldPath(oldName);
+                renameArgs.SetNewPath(data.FileName);
                 // With DropOldest, TryWrite succeeds while the channel is open, so the result is
                 // not checked.
                 _renameEvents.Writer.TryWrite(renameArgs);
@@ -444,10 +444,10 @@ namespace App.Alerts
 
             ProcessActivityEventArgs args = new ProcessActivityEventArgs();
             args.SetProcessId(data.ProcessID);
-            args.FilePath = process.ProcessName;
-            args.ProcessName = process.ImagePath;
-            args.SetParentPath(data.FileName);
-            args.SetCommandLine(GetOperation(data));
+            args.ProcessName = process.ProcessName;
+            args.ProcessPath = process.ImagePath;
+            args.SetFilePath(data.FileName);
+            args.SetOperation(GetOperation(data));
             args.SetTimestamp(DateTime.UtcNow);
             _fileEvents.Writer.TryWrite(args);
         }
@@ -493,10 +493,10 @@ namespace App.Alerts
             {
                 ProcessEventArgs renameArgs = new ProcessEventArgs();
                 renameArgs.SetProcessId(data.ProcessID);
-                renameArgs.CommandLine = process.ProcessName;
-                renameArgs.Arguments = process.ImagePath;
-                renameArgs.SetProcessName(oldName);
-                renameArgs.SetProcessPath(data.FileName);
+                renameArgs.ProcessName = process.ProcessName;
+                renameArgs.ProcessPath = process.ImagePath;
+                renameArgs.SetOldPath(oldName);
+                renameArgs.SetNewPath(data.FileName);
                 _renameEvents.Writer.TryWrite(renameArgs);
             }
 
@@ -516,10 +516,10 @@ namespace App.Alerts
 
             ProcessActivityEventArgs args = new ProcessActivityEventArgs();
             args.SetProcessId(data.ProcessID);
-            args.FilePath = process.ProcessName;
-            args.ProcessName = process.ImagePath;
-            args.SetParentPath(data.FileName);
-            args.SetCommandLine(operation);
+            args.ProcessName = process.ProcessName;
+            args.ProcessPath = process.ImagePath;
+            args.SetFilePath(data.FileName);
+            args.SetOperation(operation);
             args.SetTimestamp(DateTime.UtcNow);
             _fileEvents.Writer.TryWrite(args);
         }
@@ -571,10 +571,10 @@ namespace App.Alerts
 
             ProcessActivityEventArgs args = new ProcessActivityEventArgs();
             args.SetProcessId(data.ProcessID);
-            args.FilePath = process.ProcessName;
-            args.ProcessName = process.ImagePath;
-            args.SetParentPath(data.FileName);
-            args.SetCommandLine(StringDecoder.GetString18());
+            args.ProcessName = process.ProcessName;
+            args.ProcessPath = process.ImagePath;
+            args.SetFilePath(data.FileName);
+            args.SetOperation(StringDecoder.GetString18());
             args.SetTimestamp(DateTime.UtcNow);
             _fileEvents.Writer.TryWrite(args);
         }
@@ -599,10 +599,10 @@ namespace App.Alerts
 
             ProcessActivityEventArgs args = new ProcessActivityEventArgs();
             args.SetProcessId(data.ProcessID);
-            args.FilePath = process.ProcessName;
-            args.ProcessName = process.ImagePath;
-            args.SetParentPath(data.FileName);
-            args.SetCommandLine(StringDecoder.GetString18());
+            args.ProcessName = process.ProcessName;
+            args.ProcessPath = process.ImagePath;
+            args.SetFilePath(data.FileName);
+            args.SetOperation(StringDecoder.GetString18());
             args.SetTimestamp(DateTime.UtcNow);
             _fileEvents.Writer.TryWrite(args);
         }
@@ -645,10 +645,10 @@ namespace App.Alerts
 
             ProcessActivityEventArgs args = new ProcessActivityEventArgs();
             args.SetProcessId(data.ProcessID);
-            args.FilePath = process.ProcessName;
-            args.ProcessName = process.ImagePath;
-            args.SetParentPath(data.FileName);
-            args.SetCommandLine(StringDecoder.GetString19());
+            args.ProcessName = process.ProcessName;
+            args.ProcessPath = process.ImagePath;
+            args.SetFilePath(data.FileName);
+            args.SetOperation(StringDecoder.GetString19());
             args.SetTimestamp(DateTime.UtcNow);
             _fileEvents.Writer.TryWrite(args);
         }
@@ -726,11 +726,11 @@ namespace App.Alerts
             SignerInfo cached = FileInfoCache.Get(processId);
             if (cached != null)
             {
-                string name = !string.IsNullOrWhiteSpace(cached.GetPath()) ? cached.GetPath() : fallbackName;
+                string name = !string.IsNullOrWhiteSpace(cached.GetProcessName()) ? cached.GetProcessName() : fallbackName;
                 // Only a value containing a backslash is accepted as an image path. Any other
                 // value counts as unknown.
-                string imagePath = !string.IsNullOrWhiteSpace(cached.GetHash()) && cached.GetHash().Contains('\\')
-                    ? cached.GetHash()
+                string imagePath = !string.IsNullOrWhiteSpace(cached.GetImagePath()) && cached.GetImagePath().Contains('\\')
+                    ? cached.GetImagePath()
                     : null;
                 return (imagePath, name);
             }

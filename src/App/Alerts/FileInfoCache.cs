@@ -59,26 +59,26 @@ public sealed class FileInfoCache
         signerInfo.SetIsEnabled(true);
         // A path lookup is tried only once. If it fails, the entry is marked local and gets a
         // fallback name built from the id, so later calls skip the lookup.
-        if (!signerInfo.GetIsLocal() && string.IsNullOrWhiteSpace(signerInfo.GetHash()))
+        if (!signerInfo.GetIsLocal() && string.IsNullOrWhiteSpace(signerInfo.GetImagePath()))
         {
             string? text;
             if (AssemblyNameFilter.TryResolvePath(id, out text) && !string.IsNullOrWhiteSpace(text))
             {
-                signerInfo.SetHash(text);
-                signerInfo.SetPath(Path.GetFileName(text));
+                signerInfo.SetImagePath(text);
+                signerInfo.SetProcessName(Path.GetFileName(text));
             }
             else
             {
                 signerInfo.SetIsLocal(true);
-                if (signerInfo.GetPath() == null)
+                if (signerInfo.GetProcessName() == null)
                 {
-                    signerInfo.SetPath($"{StringDecoder.GetString349()}{id}");
+                    signerInfo.SetProcessName($"{StringDecoder.GetString349()}{id}");
                 }
-                if (signerInfo.GetHash() == null)
+                if (signerInfo.GetImagePath() == null)
                 {
-                    // The local fallback reuses the name as the stored path, so GetHash is never
+                    // The local fallback reuses the name as the stored path, so GetImagePath is never
                     // empty after the first resolve.
-                    signerInfo.SetHash(signerInfo.GetPath());
+                    signerInfo.SetImagePath(signerInfo.GetProcessName());
                 }
             }
         }
@@ -100,61 +100,61 @@ public sealed class FileInfoCache
         SignerInfo entry = GetOrAdd(id);
         if (!string.IsNullOrWhiteSpace(path))
         {
-            entry.SetHash(path);
-            entry.SetPath(Path.GetFileName(path));
+            entry.SetImagePath(path);
+            entry.SetProcessName(Path.GetFileName(path));
             entry.SetSize(size ?? entry.GetSize());
             entry.SetIsEnabled(true);
-            return (entry.GetHash(), entry.GetPath());
+            return (entry.GetImagePath(), entry.GetProcessName());
         }
         // Without a path, the normal resolve rules apply. Get returns null when Current is unset
         // or the id is 4 or below, and only then is the size used.
         SignerInfo? signerInfo = Get(id);
         if (signerInfo != null)
         {
-            return (signerInfo.GetHash(), signerInfo.GetPath());
+            return (signerInfo.GetImagePath(), signerInfo.GetProcessName());
         }
         // The size, the one passed or else the stored one, is used as another cache key. If an
         // entry exists under that number, its path, name and enabled flag are copied.
         int num = size ?? entry.GetSize();
         if (num > 0 && entries.TryGetValue(num, out var value))
         {
-            entry.SetHash(value.GetHash());
-            entry.SetPath(value.GetPath());
+            entry.SetImagePath(value.GetImagePath());
+            entry.SetProcessName(value.GetProcessName());
             entry.SetIsEnabled(value.GetIsEnabled());
-            return (entry.GetHash(), entry.GetPath());
+            return (entry.GetImagePath(), entry.GetProcessName());
         }
         return (null, fallbackName);
     }
 
     /// <summary>
-    /// The digest is computed once and cached in the subject field. A missing file or a read
+    /// The digest is computed once and cached in the SHA-256 field. A missing file or a read
     /// failure stores a fixed marker string instead, which is then returned on every later call.
     /// </summary>
     public static string ComputeHash(SignerInfo entry)
     {
-        if (!string.IsNullOrWhiteSpace(entry.GetSubject()))
+        if (!string.IsNullOrWhiteSpace(entry.GetSha256()))
         {
-            return entry.GetSubject();
+            return entry.GetSha256();
         }
-        if (string.IsNullOrWhiteSpace(entry.GetHash()) || !File.Exists(entry.GetHash()))
+        if (string.IsNullOrWhiteSpace(entry.GetImagePath()) || !File.Exists(entry.GetImagePath()))
         {
-            entry.SetSubject(StringDecoder.GetString350());
-            return entry.GetSubject();
+            entry.SetSha256(StringDecoder.GetString350());
+            return entry.GetSha256();
         }
         try
         {
             using SHA256 sHA = SHA256.Create();
-            using FileStream inputStream = File.OpenRead(entry.GetHash());
+            using FileStream inputStream = File.OpenRead(entry.GetImagePath());
             byte[] value = sHA.ComputeHash(inputStream);
             // Each byte of the SHA-256 result is formatted separately and the pieces are joined.
             // With 32 bytes and two hex digits per byte, that gives 64 characters.
-            entry.SetSubject(string.Concat(value.Select((byte b) => b.ToString(StringDecoder.GetHexFormat()))));
+            entry.SetSha256(string.Concat(value.Select((byte b) => b.ToString(StringDecoder.GetHexFormat()))));
         }
         catch
         {
-            entry.SetSubject(StringDecoder.GetString350());
+            entry.SetSha256(StringDecoder.GetString350());
         }
-        return entry.GetSubject();
+        return entry.GetSha256();
     }
 
     public static void Refresh(SignerInfo? entry)
@@ -169,7 +169,7 @@ public sealed class FileInfoCache
         {
             return;
         }
-        if (string.IsNullOrWhiteSpace(entry.GetHash()))
+        if (string.IsNullOrWhiteSpace(entry.GetImagePath()))
         {
             entry.SetStatus(SignerStatus.Unavailable);
             if (entry.GetNote() == null)
@@ -182,7 +182,7 @@ public sealed class FileInfoCache
         }
         // Only the status, the publisher and the note from the verifier are kept. IsSigned is
         // derived from a substring match in the note.
-        var (signerStatus, publisher, _, _, _, note) = SignatureVerifier2.GetSignerStatus(entry.GetHash());
+        var (signerStatus, publisher, _, _, _, note) = SignatureVerifier2.GetSignerStatus(entry.GetImagePath());
         entry.SetStatus(signerStatus);
         entry.SetPublisher(publisher);
         entry.SetNote(note);
@@ -214,6 +214,6 @@ public sealed class FileInfoCache
 
     public static string? GetPath(int id)
     {
-        return Get(id)?.GetHash();
+        return Get(id)?.GetImagePath();
     }
 }

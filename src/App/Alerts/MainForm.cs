@@ -892,7 +892,7 @@ namespace App.Alerts {
                 // containing a backslash). Only rows above this one are searched, and the first
                 // earlier row of the same process name with a resolved path is used, with its
                 // index remembered for the tooltip.
-                if (!(liveProc is not null && !string.IsNullOrWhiteSpace(liveProc.GetHash()) && liveProc.GetHash().Contains('\\'))) {
+                if (!(liveProc is not null && !string.IsNullOrWhiteSpace(liveProc.GetImagePath()) && liveProc.GetImagePath().Contains('\\'))) {
                     // Scan up the table for an earlier row of the same process with a resolved path
                     var rowProcessName = row.Cells[StringDecoder.GetString619()]?.Value?.ToString();
                     if (!string.IsNullOrWhiteSpace(rowProcessName)) {
@@ -948,13 +948,13 @@ namespace App.Alerts {
                     }
                 } else {
                     string? pathCandidate = null;
-                    if (!string.IsNullOrWhiteSpace(liveProc.GetHash()) && liveProc.GetHash().Contains('\\')) pathCandidate = liveProc.GetHash();
+                    if (!string.IsNullOrWhiteSpace(liveProc.GetImagePath()) && liveProc.GetImagePath().Contains('\\')) pathCandidate = liveProc.GetImagePath();
                     else if (!string.IsNullOrWhiteSpace(eventValue) && eventValue.Contains('\\')) {
                         // The cached entry's path is filled in from the row only when it is empty,
                         // so a value the cache already has is never overwritten by grid data.
-                        pathCandidate = eventValue; if (string.IsNullOrWhiteSpace(liveProc.GetHash())) liveProc.SetHash(eventValue);
+                        pathCandidate = eventValue; if (string.IsNullOrWhiteSpace(liveProc.GetImagePath())) liveProc.SetImagePath(eventValue);
                     } else if (!string.IsNullOrWhiteSpace(notesValue) && notesValue.Contains('\\')) {
-                        pathCandidate = notesValue; if (string.IsNullOrWhiteSpace(liveProc.GetHash())) liveProc.SetHash(notesValue);
+                        pathCandidate = notesValue; if (string.IsNullOrWhiteSpace(liveProc.GetImagePath())) liveProc.SetImagePath(notesValue);
                     }
                     if (string.IsNullOrWhiteSpace(pathCandidate) || !pathCandidate.Contains('\\')) {
                         // Without any path-like value the live entry is marked disabled. The PID
@@ -963,7 +963,7 @@ namespace App.Alerts {
                         liveProc.SetIsEnabled(false); processDesc = StringDecoder.GetString29();
                     } else processDesc = pathCandidate;
                     FileInfoCache.Refresh(liveProc);
-                    processName = !string.IsNullOrWhiteSpace(liveProc.GetPath()) ? liveProc.GetPath() : processDesc.Contains('\\') ? Path.GetFileName(processDesc) : StringDecoder.GetString330();
+                    processName = !string.IsNullOrWhiteSpace(liveProc.GetProcessName()) ? liveProc.GetProcessName() : processDesc.Contains('\\') ? Path.GetFileName(processDesc) : StringDecoder.GetString330();
                     if (string.IsNullOrWhiteSpace(processName)) processName = StringDecoder.GetString330();
 
                     if (liveProc.GetIsEnabled()) {
@@ -1011,7 +1011,7 @@ namespace App.Alerts {
                     else {
                         // A hash computed here is written back into the hidden hash cell, so the
                         // next tooltip for this row does not compute it again.
-                        var hashValue = liveProc.GetSubject() ?? FileInfoCache.ComputeHash(liveProc);
+                        var hashValue = liveProc.GetSha256() ?? FileInfoCache.ComputeHash(liveProc);
                         if (!string.IsNullOrWhiteSpace(hashValue) && logGrid.Columns.Contains(StringDecoder.GetString629())) row.Cells[StringDecoder.GetString629()].Value = hashValue;
                         sha = !string.IsNullOrWhiteSpace(hashValue) ? hashValue : StringDecoder.GetString646();
                     }
@@ -1425,15 +1425,15 @@ namespace App.Alerts {
             // Hints with neither a path nor a hash are dropped before queuing. The hint is queued
             // as (pid, hash getter value, subject getter value), which ApplyProcessHints reads as
             // (pid, path, hash).
-            if (info is null || (string.IsNullOrWhiteSpace(info.GetHash()) && string.IsNullOrWhiteSpace(info.GetSubject()))) return;
-            pendingHints.Enqueue((info.GetId(), info.GetHash(), info.GetSubject()));
+            if (info is null || (string.IsNullOrWhiteSpace(info.GetImagePath()) && string.IsNullOrWhiteSpace(info.GetSha256()))) return;
+            pendingHints.Enqueue((info.GetId(), info.GetImagePath(), info.GetSha256()));
         }
 
         private void OnFileOperation(object? sender, SignerEventArgs? e) {
             if (isExiting) return;
             // Events without a file path are dropped. Accepted events are queued here from the
             // monitor thread and shown by the UI pump.
-            if (e is null || string.IsNullOrWhiteSpace(e.GetSignerName())) return;
+            if (e is null || string.IsNullOrWhiteSpace(e.GetFilePath())) return;
             incomingEvents.Enqueue(e);
         }
 
@@ -1455,9 +1455,9 @@ namespace App.Alerts {
                 // Extension and folder filtering happens at display time as well as in the
                 // monitor, so newly ignored entries stop showing even for events already queued. A
                 // failure in these checks is swallowed and the row is still added.
-                if (config.IgnoredExtensions.Contains(item.GetDetails())) return;
+                if (config.IgnoredExtensions.Contains(item.GetExtension())) return;
 
-                var currentDirectory = Path.GetDirectoryName(item.GetSignerName())?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
+                var currentDirectory = Path.GetDirectoryName(item.GetFilePath())?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
                 // A trailing backslash is added so that prefix matching stays on folder
                 // boundaries. For example, C:\Data\ matches C:\Data\x.txt but not
                 // C:\DataOld\x.txt; the ignore-folder handler stores its entries with the same
@@ -1470,11 +1470,11 @@ namespace App.Alerts {
             // Process details for this PID are resolved in the background. The results come back
             // through OnProcessInfoResolved into pendingHints and are applied to the grid on a
             // later UI tick.
-            backgroundLoader?.Enqueue(item.GetErrorCode());
+            backgroundLoader?.Enqueue(item.GetProcessId());
 
             // One issuer value is replaced by a fixed operation label before display.
             // OnCellFormatting colors rows by these same labels.
-            var operationText = item.GetSignerIssuer().Equals(StringDecoder.GetString19(), StringComparison.OrdinalIgnoreCase) ? StringDecoder.GetString18() : item.GetSignerIssuer();
+            var operationText = item.GetOperation().Equals(StringDecoder.GetString19(), StringComparison.OrdinalIgnoreCase) ? StringDecoder.GetString18() : item.GetOperation();
 
             // Determine the best available process path for the hidden path column
             string? preferredPath = null;
@@ -1482,22 +1482,22 @@ namespace App.Alerts {
                 // The hidden path column prefers the event's own value, then the cached live
                 // process path. A placeholder is stored as null, so ApplyProcessHints can still
                 // fill it in later.
-                if (!IsPlaceholderPath(item.Subject)) preferredPath = item.Subject;
+                if (!IsPlaceholderPath(item.ProcessPath)) preferredPath = item.ProcessPath;
                 else {
-                    var live = FileInfoCache.Get(item.GetErrorCode());
-                    if (live is { } && !IsPlaceholderPath(live.GetHash())) preferredPath = live.GetHash();
+                    var live = FileInfoCache.Get(item.GetProcessId());
+                    if (live is { } && !IsPlaceholderPath(live.GetImagePath())) preferredPath = live.GetImagePath();
                 }
             } catch { }
 
-            int rowIndex = logGrid.Rows.Add(item.GetSignerName(), FormatProcessName(item.Thumbprint),
-                          item.GetErrorCode().ToString(),
+            int rowIndex = logGrid.Rows.Add(item.GetFilePath(), FormatProcessName(item.ProcessName),
+                          item.GetProcessId().ToString(),
                           operationText, item.GetCheckedAt().ToLocalTime().ToString(StringDecoder.GetString626()));
             var row = logGrid.Rows[rowIndex];
             if (logGrid.Columns.Contains(StringDecoder.GetString627())) {
                 if (!IsPlaceholderPath(preferredPath)) row.Cells[StringDecoder.GetString627()].Value = preferredPath; else row.Cells[StringDecoder.GetString627()].Value = null; // leave null for hydration
             }
             if (logGrid.Columns.Contains(StringDecoder.GetString628())) {
-                row.Cells[StringDecoder.GetString628()].Value = item.GetSignerName(); // Full file path
+                row.Cells[StringDecoder.GetString628()].Value = item.GetFilePath(); // Full file path
             }
 
             // Only one row is removed per add, which keeps the grid at maxLogRows when rows arrive

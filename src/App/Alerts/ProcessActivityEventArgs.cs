@@ -18,28 +18,6 @@ namespace App.Alerts
       processId = value;
     }
 
-    public string FilePath
-    {
-      get
-      {
-        return filePath;
-      }
-      set
-      {
-        filePath = value;
-      }
-    }
-
-    public string GetParentPath()
-    {
-      return parentPath;
-    }
-
-    public void SetParentPath(string value)
-    {
-      parentPath = value;
-    }
-
     public string ProcessName
     {
       get
@@ -52,17 +30,39 @@ namespace App.Alerts
       }
     }
 
-    /// <summary>
-    /// Returns the command line stored by SetCommandLine.
-    /// </summary>
-    public string CatalogVerifier()
+    public string GetFilePath()
     {
-      return commandLine;
+      return filePath;
     }
 
-    public void SetCommandLine(string value)
+    public void SetFilePath(string value)
     {
-      commandLine = value;
+      filePath = value;
+    }
+
+    public string ProcessPath
+    {
+      get
+      {
+        return processPath;
+      }
+      set
+      {
+        processPath = value;
+      }
+    }
+
+    /// <summary>
+    /// Returns the operation stored by SetOperation.
+    /// </summary>
+    public string GetOperation()
+    {
+      return operation;
+    }
+
+    public void SetOperation(string value)
+    {
+      operation = value;
     }
 
     public DateTime GetTimestamp()
@@ -76,10 +76,10 @@ namespace App.Alerts
     }
 
     private int processId;
-    private string parentPath = string.Empty;
-    private string commandLine = string.Empty;
-    private string filePath;
+    private string filePath = string.Empty;
+    private string operation = string.Empty;
     private string processName;
+    private string processPath;
     private DateTime timestamp;
   }
 }

@@ -8,29 +8,29 @@ using RansomGuard;
 namespace App.Alerts
 {
     /// <summary>
-    /// Describes a process that has started. The name and path start empty rather than null, while
-    /// the command line and arguments stay null until they are set.
+    /// One rename as FileActivityMonitor2 raises it. The old and new paths start empty rather than
+    /// null, while the process name and path stay null until they are set.
     /// </summary>
     public sealed class ProcessEventArgs : EventArgs
     {
-        public string GetProcessName()
+        public string GetOldPath()
         {
-            return ProcessName_;
+            return OldPath_;
         }
 
-        public void SetProcessName(string value)
+        public void SetOldPath(string value)
         {
-            ProcessName_ = value;
+            OldPath_ = value;
         }
 
-        public string GetProcessPath()
+        public string GetNewPath()
         {
-            return ProcessPath_;
+            return NewPath_;
         }
 
-        public void SetProcessPath(string value)
+        public void SetNewPath(string value)
         {
-            ProcessPath_ = value;
+            NewPath_ = value;
         }
 
         public int GetProcessId()
@@ -43,16 +43,16 @@ namespace App.Alerts
             ProcessId_ = value;
         }
 
-        public string CommandLine
+        public string ProcessName
         {
-            get => CommandLine_;
-            set => CommandLine_ = value;
+            get => ProcessName_;
+            set => ProcessName_ = value;
         }
 
-        public string Arguments
+        public string ProcessPath
         {
-            get => Arguments_;
-            set => Arguments_ = value;
+            get => ProcessPath_;
+            set => ProcessPath_ = value;
         }
 
         public DateTime GetStartTime()
@@ -65,60 +65,60 @@ namespace App.Alerts
             StartTime_ = value;
         }
 
-        private string ProcessName_ = string.Empty;
-        private string ProcessPath_ = string.Empty;
+        private string OldPath_ = string.Empty;
+        private string NewPath_ = string.Empty;
         private int ProcessId_;
-        private string CommandLine_;
-        private string Arguments_;
+        private string ProcessName_;
+        private string ProcessPath_;
         private DateTime StartTime_;
     }
 
     /// <summary>
-    /// Result of a code-signing check on one file. ErrorCode defaults to 0, and Subject and
-    /// Thumbprint are null until they are set.
+    /// One file operation as FileActivityMonitor raises it. The process id defaults to 0, and
+    /// ProcessPath and ProcessName are null until they are set.
     /// </summary>
     public sealed class SignerEventArgs : EventArgs
     {
-        public string GetSignerName()
+        public string GetFilePath()
         {
-            return SignerName_;
+            return FilePath_;
         }
 
-        public void SetSignerName(string value)
+        public void SetFilePath(string value)
         {
-            SignerName_ = value;
+            FilePath_ = value;
         }
 
-        public string GetSignerIssuer()
+        public string GetOperation()
         {
-            return SignerIssuer_;
+            return Operation_;
         }
 
-        public void SetSignerIssuer(string value)
+        public void SetOperation(string value)
         {
-            SignerIssuer_ = value;
+            Operation_ = value;
         }
 
-        public string Subject
+        public string ProcessPath
         {
-            get => Subject_;
-            set => Subject_ = value;
+            get => ProcessPath_;
+            set => ProcessPath_ = value;
         }
 
-        public string Thumbprint
+        public string ProcessName
         {
-            get => Thumbprint_;
-            set => Thumbprint_ = value;
+            get => ProcessName_;
+            set => ProcessName_ = value;
         }
 
-        public int GetErrorCode()
+        public int GetProcessId()
         {
-            return ErrorCode_;
+            return ProcessId_;
         }
 
-        public void SetErrorCode(int value)
+        public void SetProcessId(int value)
         {
-            ErrorCode_ = value;
+            ProcessId_ = value;
         }
 
         public DateTime GetCheckedAt()
@@ -131,23 +131,23 @@ namespace App.Alerts
             CheckedAt_ = value;
         }
 
-        public string GetDetails()
+        public string GetExtension()
         {
-            return Details_;
+            return Extension_;
         }
 
-        public void SetDetails(string value)
+        public void SetExtension(string value)
         {
-            Details_ = value;
+            Extension_ = value;
         }
 
-        private string SignerName_ = string.Empty;
-        private string SignerIssuer_ = string.Empty;
-        private string Subject_;
-        private string Thumbprint_;
-        private int ErrorCode_;
+        private string FilePath_ = string.Empty;
+        private string Operation_ = string.Empty;
+        private string ProcessPath_;
+        private string ProcessName_;
+        private int ProcessId_;
         private DateTime CheckedAt_;
-        private string Details_ = string.Empty;
+        private string Extension_ = string.Empty;
     }
 
     /// <summary>
@@ -166,24 +166,24 @@ namespace App.Alerts
             Id_ = value;
         }
 
-        public string GetPath()
+        public string GetProcessName()
         {
-            return Path_;
+            return ProcessName_;
         }
 
-        public void SetPath(string value)
+        public void SetProcessName(string value)
         {
-            Path_ = value;
+            ProcessName_ = value;
         }
 
-        public string GetHash()
+        public string GetImagePath()
         {
-            return Hash_;
+            return ImagePath_;
         }
 
-        public void SetHash(string value)
+        public void SetImagePath(string value)
         {
-            Hash_ = value;
+            ImagePath_ = value;
         }
 
         public int GetSize()
@@ -196,14 +196,14 @@ namespace App.Alerts
             Size_ = value;
         }
 
-        public string GetSubject()
+        public string GetSha256()
         {
-            return Subject_;
+            return Sha256_;
         }
 
-        public void SetSubject(string value)
+        public void SetSha256(string value)
         {
-            Subject_ = value;
+            Sha256_ = value;
         }
 
         public SignerStatus GetStatus()
@@ -334,10 +334,10 @@ namespace App.Alerts
         }
 
         private int Id_;
-        private string Path_;
-        private string Hash_;
+        private string ProcessName_;
+        private string ImagePath_;
         private int Size_;
-        private string Subject_;
+        private string Sha256_;
         private SignerStatus Status_;
         private string Publisher_;
         private string Company_;

@@ -94,11 +94,11 @@ namespace App.Alerts
         {
             if (identity is not null)
             {
-                report.Description = identity.GetHash() ?? report.Description;
-                report.Title = identity.GetPath() ?? report.Title;
+                report.Description = identity.GetImagePath() ?? report.Description;
+                report.Title = identity.GetProcessName() ?? report.Title;
                 if (report.GetHashValue() == null)
                 {
-                    report.SetHashValue(identity.GetSubject());
+                    report.SetHashValue(identity.GetSha256());
                 }
                 report.SetSignerStatus(identity.GetStatus());
                 report.SetVendor(identity.GetPublisher());

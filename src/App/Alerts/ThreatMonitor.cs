@@ -325,11 +325,11 @@ public sealed class ThreatMonitor
 				// CreateRecord's placeholders count as missing, so the cache fills them.
 				if (string.IsNullOrWhiteSpace(record.Comment) || record.Comment == "C:\\invalid\\path")
 				{
-					record.Comment = info.GetHash() ?? "C:\\invalid\\path";
+					record.Comment = info.GetImagePath() ?? "C:\\invalid\\path";
 				}
 				if (string.IsNullOrWhiteSpace(record.FilePath) || record.FilePath == "unknown")
 				{
-					record.FilePath = info.GetPath() ?? "unknown";
+					record.FilePath = info.GetProcessName() ?? "unknown";
 				}
 			}
 		}
@@ -353,7 +353,7 @@ public sealed class ThreatMonitor
 
 		try
 		{
-			string? parentPath = FileInfoCache.Get(record.ParentId.Value)?.GetHash();
+			string? parentPath = FileInfoCache.Get(record.ParentId.Value)?.GetImagePath();
 			if (!LolBinChecker.IsSafeLolBinParent(parentPath, _config))
 			{
 				record.IsVerified = true;
