@@ -84,7 +84,7 @@ namespace Security.Tests
             Assert.False(records.ContainsKey(OtherProcess + 1));
             FileInfoCache.Current.Update(OtherProcess + 2, "/opt/known\\tool.exe", "tool.exe");
             threatMonitor.RecordActivity(OtherProcess + 2, "tool.exe", "", "/data/x.docx", "ObjectClose");
-            Assert.Equal("/opt/known\\tool.exe", records[OtherProcess + 2].Comment);
+            Assert.Equal("/opt/known\\tool.exe", records[OtherProcess + 2].ImagePath);
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace Security.Tests
                 threatMonitor.RecordActivity(OtherProcess, "wiper.exe", "/opt/wiper.exe", $"/data/file{i}.docx", "ObjectClose");
             }
             ScanReport threat = Assert.Single(reports);
-            Assert.Equal(OtherProcess, threat.GetCount());
+            Assert.Equal(OtherProcess, threat.GetProcessId());
             Assert.Contains(threat.Errors, line => line.StartsWith("WIPER DETECTED: Wiper command sequence"));
 
             // Once the one-second burst window has passed, a further close meets only the tier-1

@@ -118,8 +118,8 @@ namespace Security.Tests
         [Fact]
         public void TheThreatDialogClosesWithTheResultOfEachChoice()
         {
-            var report = new ScanReport { Title = "evil.exe", Description = "C:\\evil.exe", Priority = 12, Level = 7, Rank = 300 };
-            report.SetCount(4242);
+            var report = new ScanReport { ProcessName = "evil.exe", ProcessPath = "C:\\evil.exe", FileCount = 12, HighEntropyWriteCount = 7, EventCount = 300 };
+            report.SetProcessId(4242);
             report.Errors.Add("File count 12");
             var results = new List<DialogResult>();
             int buttons;

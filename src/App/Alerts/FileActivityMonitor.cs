@@ -47,7 +47,7 @@ namespace App.Alerts
         private readonly object handledThreatsLock = new object();
         private static readonly TimeSpan ThreatCooldown = TimeSpan.FromMinutes(30);
         /// <summary>
-        /// Maps the value from ScanReport.GetCount to the time of its first alert. While an entry
+        /// Maps the value from ScanReport.GetProcessId to the time of its first alert. While an entry
         /// is younger than ThreatCooldown, later alerts with the same value are dropped.
         /// </summary>
         private readonly Dictionary<int, DateTime> handledThreats = new Dictionary<int, DateTime>();
@@ -404,13 +404,13 @@ namespace App.Alerts
                         handledThreats.Remove(processId);
                     }
                 }
-                if (handledThreats.ContainsKey(threat.GetCount()))
+                if (handledThreats.ContainsKey(threat.GetProcessId()))
                 {
                     return; // Process đã được xử lý gần đây
                 }
                 // The key is recorded before the await below. A second alert for the same key that
                 // arrives during signature verification is therefore dropped.
-                handledThreats[threat.GetCount()] = now;
+                handledThreats[threat.GetProcessId()] = now;
             }
 
             try

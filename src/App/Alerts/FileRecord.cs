@@ -9,17 +9,17 @@ namespace App.Alerts;
 /// </summary>
 public sealed class FileRecord
 {
-    public int Size { get; set; }
+    public int ProcessId { get; set; }
 
-    public string FilePath { get; set; } = StringDecoder.GetString330();
+    public string ProcessName { get; set; } = StringDecoder.GetString330();
 
-    public string Comment { get; set; } = StringDecoder.GetString29();
+    public string ImagePath { get; set; } = StringDecoder.GetString29();
 
     public int? ParentId { get; set; }
 
     public bool IsSigned { get; set; }
 
-    public bool IsBlocked { get; set; }
+    public bool IsExplorer { get; set; }
 
     public bool IsIgnored { get; set; }
 
@@ -27,27 +27,27 @@ public sealed class FileRecord
 
     public DateTime FirstSeenUtc { get; set; }
 
-    public DateTime ModifiedUtc { get; set; }
+    public DateTime LastEventUtc { get; set; }
 
-    public int ErrorCount { get; set; }
+    public int EventCount { get; set; }
 
-    public int RetryCount { get; set; }
+    public int CreateCount { get; set; }
 
-    public int ScanCount { get; set; }
+    public int CloseCount { get; set; }
 
-    public int ChildCount { get; set; }
-
-    public double EntropyScore { get; set; }
+    public int FileCount { get; set; }
 
     public double AverageEntropy { get; set; }
 
-    public int WriteCount { get; set; }
+    public double MaxEntropy { get; set; }
 
-    public int RenameCount { get; set; }
+    public int HighEntropyWriteCount { get; set; }
 
-    public DateTime LastWriteUtc { get; set; }
+    public int BurstCreateCount { get; set; }
 
-    public DateTime LastAccessUtc { get; set; }
+    public DateTime BurstStartUtc { get; set; }
+
+    public DateTime SampleUntilUtc { get; set; }
 
     /// <summary>
     /// Created with room for 100 paths. Only the initial capacity is set, not a limit, so the list
@@ -55,13 +55,13 @@ public sealed class FileRecord
     /// </summary>
     public List<string> ChangedFiles { get; } = new List<string>(100);
 
-    public bool IsLocked { get; set; }
+    public bool IsLolBin { get; set; }
 
-    public bool IsVerified { get; set; }
+    public bool HasUnsafeLolBinParent { get; set; }
 
-    public string? Hash { get; set; }
+    public string? LolBinDetail { get; set; }
 
-    public int Attempts { get; set; }
+    public int Score { get; set; }
 
     public SignerStatus Signer { get; set; } = SignerStatus.Unavailable;
 

@@ -1541,7 +1541,7 @@ namespace App.Alerts {
             // uiContext; this is a second guard for any other caller.
             if (InvokeRequired) { BeginInvoke(new Action(() => ShowThreatDialog(threat))); return; }
             // Hold the process tree while the user decides
-            ProcessTreeTools.SuspendProcessTree(threat.GetCount());
+            ProcessTreeTools.SuspendProcessTree(threat.GetProcessId());
             // ShowDialog blocks this UI handler, but the pump timer keeps running, so other events
             // are still queued and displayed while the dialog is open.
             using var dlg = new WarningForm(threat); var result = dlg.ShowDialog();
@@ -1550,42 +1550,42 @@ namespace App.Alerts {
                     // On Abort the process tree is terminated before the backup is taken, so the
                     // file is not being changed while it is copied. The balloon title reports
                     // whether the backup succeeded.
-                    ProcessTreeTools.TerminateProcessTree(threat.GetCount());
+                    ProcessTreeTools.TerminateProcessTree(threat.GetProcessId());
                     {
-                        bool ok = ProcessTreeTools.BackupFile(threat.Description, BackupFolder);
-                        ShowBalloon(ok ? StringDecoder.GetString691() : StringDecoder.GetString690(), threat.Description);
+                        bool ok = ProcessTreeTools.BackupFile(threat.ProcessPath, BackupFolder);
+                        ShowBalloon(ok ? StringDecoder.GetString691() : StringDecoder.GetString690(), threat.ProcessPath);
                     }
                     break;
                 case DialogResult.Retry:
-                    ProcessTreeTools.TerminateProcessTree(threat.GetCount());
-                    ShowBalloon(StringDecoder.GetString692(), threat.Description);
+                    ProcessTreeTools.TerminateProcessTree(threat.GetProcessId());
+                    ShowBalloon(StringDecoder.GetString692(), threat.ProcessPath);
                     break;
                 case DialogResult.Ignore: // trust process and ignore events from that process
                     // Only a value that looks like a full path (contains a backslash and is not
                     // the placeholder) is added to the whitelist. Either way the process is
                     // forgotten by the monitor and its tree is recorded, so it is not suspended
                     // again.
-                    if (!string.IsNullOrWhiteSpace(threat.Description) && !threat.Description.Equals(StringDecoder.GetString29(), StringComparison.OrdinalIgnoreCase) && threat.Description.Contains('\\')) {
+                    if (!string.IsNullOrWhiteSpace(threat.ProcessPath) && !threat.ProcessPath.Equals(StringDecoder.GetString29(), StringComparison.OrdinalIgnoreCase) && threat.ProcessPath.Contains('\\')) {
                         // HashSet.Add returns false for a duplicate, so saving and re-applying the
                         // configuration only happens when the whitelist actually changed.
-                        if (config.WhitelistedProcesses.Add(threat.Description)) {
+                        if (config.WhitelistedProcesses.Add(threat.ProcessPath)) {
                             config.Save(ConfigPath);
                             monitor.ApplyConfiguration(config);
                             ApplyFilter();
                         }
-                        monitor.ForgetProcess(threat.GetCount());
-                        ProcessTreeTools.RecordProcessTree(threat.GetCount());
-                        ShowBalloon(StringDecoder.GetString693(), threat.Description);
+                        monitor.ForgetProcess(threat.GetProcessId());
+                        ProcessTreeTools.RecordProcessTree(threat.GetProcessId());
+                        ShowBalloon(StringDecoder.GetString693(), threat.ProcessPath);
                     } else {
-                        monitor.ForgetProcess(threat.GetCount());
-                        ProcessTreeTools.RecordProcessTree(threat.GetCount());
+                        monitor.ForgetProcess(threat.GetProcessId());
+                        ProcessTreeTools.RecordProcessTree(threat.GetProcessId());
                         ShowBalloon(StringDecoder.GetString694(), StringDecoder.GetString695());
                     }
                     break;
                 case DialogResult.Cancel:
-                    monitor.ForgetProcess(threat.GetCount());
-                    ProcessTreeTools.RecordProcessTree(threat.GetCount());
-                    ShowBalloon(StringDecoder.GetString696(), threat.Description);
+                    monitor.ForgetProcess(threat.GetProcessId());
+                    ProcessTreeTools.RecordProcessTree(threat.GetProcessId());
+                    ShowBalloon(StringDecoder.GetString696(), threat.ProcessPath);
                     break;
             }
         }

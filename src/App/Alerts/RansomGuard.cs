@@ -358,26 +358,26 @@ namespace App.Alerts
     /// </summary>
     public sealed class ScanReport : EventArgs
     {
-        public int GetCount()
+        public int GetProcessId()
         {
-            return Count_;
+            return ProcessId_;
         }
 
-        public void SetCount(int value)
+        public void SetProcessId(int value)
         {
-            Count_ = value;
+            ProcessId_ = value;
         }
 
-        public string Title
+        public string ProcessName
         {
-            get => Title_;
-            set => Title_ = value;
+            get => ProcessName_;
+            set => ProcessName_ = value;
         }
 
-        public string Description
+        public string ProcessPath
         {
-            get => Description_;
-            set => Description_ = value;
+            get => ProcessPath_;
+            set => ProcessPath_ = value;
         }
 
         public string GetFileName()
@@ -420,54 +420,54 @@ namespace App.Alerts
             SignerStatus_ = value;
         }
 
-        public string GetVendor()
+        public string GetPublisher()
         {
-            return Vendor_;
+            return Publisher_;
         }
 
-        public void SetVendor(string value)
+        public void SetPublisher(string value)
         {
-            Vendor_ = value;
+            Publisher_ = value;
         }
 
-        public string GetProduct()
+        public string GetSignerNote()
         {
-            return Product_;
+            return SignerNote_;
         }
 
-        public void SetProduct(string value)
+        public void SetSignerNote(string value)
         {
-            Product_ = value;
+            SignerNote_ = value;
         }
 
-        public string GetVersion()
+        public string GetIssuer()
         {
-            return Version_;
+            return Issuer_;
         }
 
-        public void SetVersion(string value)
+        public void SetIssuer(string value)
         {
-            Version_ = value;
+            Issuer_ = value;
         }
 
-        public DateTime? GetScannedAt()
+        public DateTime? GetValidFrom()
         {
-            return ScannedAt_;
+            return ValidFrom_;
         }
 
-        public void SetRiskScore(DateTime? value)
+        public void SetValidFrom(DateTime? value)
         {
-            ScannedAt_ = value;
+            ValidFrom_ = value;
         }
 
-        public DateTime? GetSignedAt()
+        public DateTime? GetValidTo()
         {
-            return SignedAt_;
+            return ValidTo_;
         }
 
-        public void SetSignedAt(DateTime? value)
+        public void SetValidTo(DateTime? value)
         {
-            SignedAt_ = value;
+            ValidTo_ = value;
         }
 
         public bool IsSignatureValid()
@@ -513,75 +513,75 @@ namespace App.Alerts
         }
 
         /// <summary>
-        /// Priority, Level and Rank are required, so every object initializer creating a ScanReport
-        /// must set all three or the code will not compile.
+        /// FileCount, HighEntropyWriteCount and EventCount are required, so every object initializer
+        /// creating a ScanReport must set all three or the code will not compile.
         /// </summary>
-        public required int Priority
+        public required int FileCount
         {
-            get => Priority_;
-            set => Priority_ = value;
+            get => FileCount_;
+            set => FileCount_ = value;
         }
 
-        public required int Level
+        public required int HighEntropyWriteCount
         {
-            get => Level_;
-            set => Level_ = value;
+            get => HighEntropyWriteCount_;
+            set => HighEntropyWriteCount_ = value;
         }
 
-        public required int Rank
+        public required int EventCount
         {
-            get => Rank_;
-            set => Rank_ = value;
+            get => EventCount_;
+            set => EventCount_ = value;
         }
 
-        public double GetWeight()
+        public double GetAverageEntropy()
         {
-            return Weight_;
+            return AverageEntropy_;
         }
 
-        public void SetWeight(double value)
+        public void SetAverageEntropy(double value)
         {
-            Weight_ = value;
+            AverageEntropy_ = value;
         }
 
-        public double GetScore()
+        public double GetMaxEntropy()
+        {
+            return MaxEntropy_;
+        }
+
+        public void SetMaxEntropy(double value)
+        {
+            MaxEntropy_ = value;
+        }
+
+        public int GetCreateCount()
+        {
+            return CreateCount_;
+        }
+
+        public void SetCreateCount(int value)
+        {
+            CreateCount_ = value;
+        }
+
+        public int GetCloseCount()
+        {
+            return CloseCount_;
+        }
+
+        public void SetCloseCount(int value)
+        {
+            CloseCount_ = value;
+        }
+
+        public int GetScore()
         {
             return Score_;
         }
 
-        public void SetScore(double value)
+        public void SetScore(int value)
         {
             Score_ = value;
-        }
-
-        public int GetStartOffset()
-        {
-            return StartOffset_;
-        }
-
-        public void SetStartOffset(int value)
-        {
-            StartOffset_ = value;
-        }
-
-        public int GetEndOffset()
-        {
-            return EndOffset_;
-        }
-
-        public void SetEndOffset(int value)
-        {
-            EndOffset_ = value;
-        }
-
-        public int GetSampleCount()
-        {
-            return SampleCount_;
-        }
-
-        public void SetSampleCount(int value)
-        {
-            SampleCount_ = value;
         }
 
         public string Tag
@@ -590,14 +590,14 @@ namespace App.Alerts
             set => Tag_ = value;
         }
 
-        public bool IsQuarantined()
+        public bool HasUnsafeLolBinParent()
         {
-            return IsQuarantined_;
+            return HasUnsafeLolBinParent_;
         }
 
-        public void SetIsQuarantined(bool value)
+        public void SetHasUnsafeLolBinParent(bool value)
         {
-            IsQuarantined_ = value;
+            HasUnsafeLolBinParent_ = value;
         }
 
         public string GetReason()
@@ -610,9 +610,9 @@ namespace App.Alerts
             Reason_ = value;
         }
 
-        private int Count_;
-        private string Title_ = string.Empty;
-        private string Description_ = string.Empty;
+        private int ProcessId_;
+        private string ProcessName_ = string.Empty;
+        private string ProcessPath_ = string.Empty;
         private string FileName_;
         private string FilePath_;
         private string HashValue_;
@@ -621,11 +621,11 @@ namespace App.Alerts
         /// status is set explicitly.
         /// </summary>
         private SignerStatus SignerStatus_ = SignerStatus.Unavailable;
-        private string Vendor_;
-        private string Product_;
-        private string Version_;
-        private DateTime? ScannedAt_;
-        private DateTime? SignedAt_;
+        private string Publisher_;
+        private string SignerNote_;
+        private string Issuer_;
+        private DateTime? ValidFrom_;
+        private DateTime? ValidTo_;
         private int? RiskScore_;
         private string Comment_;
         /// <summary>
@@ -634,16 +634,16 @@ namespace App.Alerts
         /// </summary>
         private List<string> Warnings_ = new List<string>();
         private List<string> Errors_ = new List<string>();
-        private int Priority_;
-        private int Level_;
-        private int Rank_;
-        private double Weight_;
-        private double Score_;
-        private int StartOffset_;
-        private int EndOffset_;
-        private int SampleCount_;
+        private int FileCount_;
+        private int HighEntropyWriteCount_;
+        private int EventCount_;
+        private double AverageEntropy_;
+        private double MaxEntropy_;
+        private int CreateCount_;
+        private int CloseCount_;
+        private int Score_;
         private string Tag_ = StringDecoder.GetString330();
-        private bool IsQuarantined_;
+        private bool HasUnsafeLolBinParent_;
         private string Reason_;
     }
 

@@ -88,26 +88,26 @@ namespace App.Alerts
 
         /// <summary>
         /// Values from identity go in first, so the path and title checks below see them. A null
-        /// from an identity getter leaves Description or Title as it was.
+        /// from an identity getter leaves ProcessPath or ProcessName as it was.
         /// </summary>
         public static async Task StartVerifyAsync(ScanReport report, SignerInfo identity, CancellationToken cancellationToken = default)
         {
             if (identity is not null)
             {
-                report.Description = identity.GetImagePath() ?? report.Description;
-                report.Title = identity.GetProcessName() ?? report.Title;
+                report.ProcessPath = identity.GetImagePath() ?? report.ProcessPath;
+                report.ProcessName = identity.GetProcessName() ?? report.ProcessName;
                 if (report.GetHashValue() == null)
                 {
                     report.SetHashValue(identity.GetSha256());
                 }
                 report.SetSignerStatus(identity.GetStatus());
-                report.SetVendor(identity.GetPublisher());
-                report.SetVersion(identity.GetCompany());
-                report.SetProduct(identity.GetNote());
+                report.SetPublisher(identity.GetPublisher());
+                report.SetIssuer(identity.GetCompany());
+                report.SetSignerNote(identity.GetNote());
             }
-            string path = report.Description;
-            // A blank Description or one equal to the marker string counts as having no path. In
-            // that case the file name and Description are reset to fixed markers.
+            string path = report.ProcessPath;
+            // A blank ProcessPath or one equal to the marker string counts as having no path. In
+            // that case the file name and ProcessPath are reset to fixed markers.
             bool hasPath = !string.IsNullOrWhiteSpace(path)
                 && !path.Equals(
                     StringDecoder.GetString29(),
@@ -123,21 +123,21 @@ namespace App.Alerts
             else
             {
                 report.SetFileName(StringDecoder.LookupString1298());
-                report.Description = StringDecoder.GetString29();
+                report.ProcessPath = StringDecoder.GetString29();
             }
-            // A backslash is taken to mean a full path, and Title is then replaced with the bare
-            // file name. Title falls back to a marker only when no path-like Description exists
-            // and Title is blank.
+            // A backslash is taken to mean a full path, and ProcessName is then replaced with the
+            // bare file name. ProcessName falls back to a marker only when no path-like
+            // ProcessPath exists and ProcessName is blank.
             if (
-                !string.IsNullOrWhiteSpace(report.Description)
-                && report.Description.Contains('\\')
+                !string.IsNullOrWhiteSpace(report.ProcessPath)
+                && report.ProcessPath.Contains('\\')
             )
             {
-                report.Title = Path.GetFileNameWithoutExtension(report.Description);
+                report.ProcessName = Path.GetFileNameWithoutExtension(report.ProcessPath);
             }
-            else if (string.IsNullOrWhiteSpace(report.Title))
+            else if (string.IsNullOrWhiteSpace(report.ProcessName))
             {
-                report.Title = StringDecoder.GetString330();
+                report.ProcessName = StringDecoder.GetString330();
             }
             // A hash is computed only for a real path and only when no hash is set yet. This keeps
             // a hash that came from identity.
@@ -145,40 +145,40 @@ namespace App.Alerts
             {
                 try
                 {
-                    report.SetHashValue(await ComputeFileHashAsync(report.Description));
+                    report.SetHashValue(await ComputeFileHashAsync(report.ProcessPath));
                 }
                 catch (IOException ioException)
                 {
-                    if (report.GetProduct() == null)
+                    if (report.GetSignerNote() == null)
                     {
-                        report.SetProduct(string.Concat(StringDecoder.LookupString1339(), ioException.Message));
+                        report.SetSignerNote(string.Concat(StringDecoder.LookupString1339(), ioException.Message));
                     }
                 }
                 catch (UnauthorizedAccessException accessException)
                 {
-                    if (report.GetProduct() == null)
+                    if (report.GetSignerNote() == null)
                     {
-                        report.SetProduct(string.Concat(StringDecoder.LookupString1339(), accessException.Message));
+                        report.SetSignerNote(string.Concat(StringDecoder.LookupString1339(), accessException.Message));
                     }
                 }
             }
-            // Signer data is looked up when identity gave no usable status or left the version
-            // blank. The lookup overwrites vendor, version, risk score, signed-at and product.
-            if (report.GetSignerStatus() == SignerStatus.Unavailable || string.IsNullOrWhiteSpace(report.GetVersion()))
+            // Signer data is looked up when identity gave no usable status or left the issuer
+            // blank. The lookup overwrites publisher, issuer, validity dates and signer note.
+            if (report.GetSignerStatus() == SignerStatus.Unavailable || string.IsNullOrWhiteSpace(report.GetIssuer()))
             {
                 ApplySignerStatus(report);
             }
             string tag;
-            // The sample count picks one of five tags, in steps of 20: under 20, 20 to 39, 40 to
+            // The score picks one of five tags, in steps of 20: under 20, 20 to 39, 40 to
             // 59, 60 to 79, and 80 or more. For example, 65 falls in the 60 to 79 band.
-            int sampleCount = report.GetSampleCount();
-            if (sampleCount >= 40)
+            int score = report.GetScore();
+            if (score >= 40)
             {
-                if (sampleCount >= 80)
+                if (score >= 80)
                 {
                     tag = StringDecoder.LookupString1340();
                 }
-                else if (sampleCount >= 60)
+                else if (score >= 60)
                 {
                     tag = StringDecoder.LookupString1341();
                 }
@@ -187,7 +187,7 @@ namespace App.Alerts
                     tag = StringDecoder.LookupString1342();
                 }
             }
-            else if (sampleCount >= 20)
+            else if (score >= 20)
             {
                 tag = StringDecoder.LookupString1343();
             }
@@ -313,24 +313,24 @@ namespace App.Alerts
         }
 
         /// <summary>
-        /// A missing file sets only the status and the product. The other signer fields keep
+        /// A missing file sets only the status and the signer note. The other signer fields keep
         /// whatever values they had.
         /// </summary>
         private static void ApplySignerStatus(ScanReport report)
         {
-            if (string.IsNullOrWhiteSpace(report.Description) || !File.Exists(report.Description))
+            if (string.IsNullOrWhiteSpace(report.ProcessPath) || !File.Exists(report.ProcessPath))
             {
                 report.SetSignerStatus(SignerStatus.Unavailable);
-                report.SetProduct(StringDecoder.GetString315());
+                report.SetSignerNote(StringDecoder.GetString315());
                 return;
             }
-            var (status, subject, issuer, validFrom, validTo, reason) = GetSignerStatus(report.Description);
+            var (status, subject, issuer, validFrom, validTo, reason) = GetSignerStatus(report.ProcessPath);
             report.SetSignerStatus(status);
-            report.SetVendor(subject);
-            report.SetVersion(issuer);
-            report.SetRiskScore(validFrom);
-            report.SetSignedAt(validTo);
-            report.SetProduct(reason);
+            report.SetPublisher(subject);
+            report.SetIssuer(issuer);
+            report.SetValidFrom(validFrom);
+            report.SetValidTo(validTo);
+            report.SetSignerNote(reason);
         }
     }
 }

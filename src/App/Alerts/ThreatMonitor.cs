@@ -51,7 +51,7 @@ public sealed class ThreatMonitor
 				record = this.CreateRecord(processId, processName, imagePath);
 				// A process whose image path is unusable is never stored, so it gets no record and
 				// no score.
-				if (IsInvalidPath(record.Comment))
+				if (IsInvalidPath(record.ImagePath))
 				{
 					return;
 				}
@@ -60,19 +60,19 @@ public sealed class ThreatMonitor
 				_records[processId] = record;
 			}
 
-			record.ModifiedUtc = DateTime.UtcNow;
-			record.ErrorCount = record.ErrorCount + 1;
+			record.LastEventUtc = DateTime.UtcNow;
+			record.EventCount = record.EventCount + 1;
 			// Event names are matched case-insensitively, in both long and single-letter forms.
 			bool isCreate = eventName.Equals("CreateHandle", StringComparison.OrdinalIgnoreCase) || eventName.Equals("g", StringComparison.OrdinalIgnoreCase);
 			bool isClose = eventName.Equals("ObjectClose", StringComparison.OrdinalIgnoreCase) || eventName.Equals("j", StringComparison.OrdinalIgnoreCase);
 			if (isCreate)
 			{
-				record.RetryCount = record.RetryCount + 1;
+				record.CreateCount = record.CreateCount + 1;
 			}
 
 			if (isClose)
 			{
-				record.ScanCount = record.ScanCount + 1;
+				record.CloseCount = record.CloseCount + 1;
 			}
 
 			// Keeps at most 100 paths per process, which bounds memory and the report's warning
@@ -84,25 +84,25 @@ public sealed class ThreatMonitor
 
 			if (isClose)
 			{
-				// Cloud-sync paths are skipped only when IsBlocked is true, meaning the process is
+				// Cloud-sync paths are skipped only when IsExplorer is true, meaning the process is
 				// Explorer.
-				if (!record.IsBlocked || !IsCloudSyncPath(filePath))
+				if (!record.IsExplorer || !IsCloudSyncPath(filePath))
 				{
-					this.UpdateWiperStats(record.Size, extension, record.IsVerified);
+					this.UpdateWiperStats(record.ProcessId, extension, record.HasUnsafeLolBinParent);
 				}
 			}
 
 			this.UpdateBurst(record, isCreate);
 			if (this.ShouldSampleEntropy(record, extension) && entropy > 0)
 			{
-				if (!record.IsBlocked || !IsCloudSyncPath(filePath))
+				if (!record.IsExplorer || !IsCloudSyncPath(filePath))
 				{
 					this.UpdateEntropy(record, entropy);
 				}
 			}
 
 			// Records without a resolved parent are tracked but never scored.
-			if (IsInvalidPath(record.Comment) || !record.ParentId.HasValue)
+			if (IsInvalidPath(record.ImagePath) || !record.ParentId.HasValue)
 			{
 				return;
 			}
@@ -125,25 +125,25 @@ public sealed class ThreatMonitor
 
 	private void UpdateEntropy(FileRecord record, double entropy)
 	{
-		if (record.EntropyScore <= 0)
+		if (record.AverageEntropy <= 0)
 		{
-			record.EntropyScore = entropy;
+			record.AverageEntropy = entropy;
 		}
 		else
 		{
 			// Exponential moving average: new sample weighted 0.15, history 0.85. For example,
 			// history 6.0 and sample 8.0 give 6.3.
-			record.EntropyScore = entropy * 0.15 + record.EntropyScore * 0.85;
+			record.AverageEntropy = entropy * 0.15 + record.AverageEntropy * 0.85;
 		}
 
-		if (entropy > record.AverageEntropy)
+		if (entropy > record.MaxEntropy)
 		{
-			record.AverageEntropy = entropy;
+			record.MaxEntropy = entropy;
 		}
 
 		if (entropy >= _config.EntropyThreshold)
 		{
-			record.WriteCount = record.WriteCount + 1;
+			record.HighEntropyWriteCount = record.HighEntropyWriteCount + 1;
 		}
 	}
 
@@ -164,7 +164,7 @@ public sealed class ThreatMonitor
 	}
 
 	/// <summary>
-	/// The first parameter receives the PID stored in FileRecord.Size. WindowCount resets after 1
+	/// The first parameter receives the PID stored in FileRecord.ProcessId. WindowCount resets after 1
 	/// s, while EventCount and SuspiciousCount keep accumulating. When strict is set, every tier
 	/// threshold is halved or lowered.
 	/// </summary>
@@ -232,12 +232,12 @@ public sealed class ThreatMonitor
 	{
 		FileRecord created = new()
 		{
-			FilePath = string.IsNullOrWhiteSpace(processName) ? "unknown" : string.Intern(processName),
-			Comment = string.IsNullOrWhiteSpace(imagePath) ? "C:\\invalid\\path" : string.Intern(imagePath)
+			ProcessName = string.IsNullOrWhiteSpace(processName) ? "unknown" : string.Intern(processName),
+			ImagePath = string.IsNullOrWhiteSpace(imagePath) ? "C:\\invalid\\path" : string.Intern(imagePath)
 		};
-		created.Size = processId;
+		created.ProcessId = processId;
 		created.FirstSeenUtc = DateTime.UtcNow;
-		created.LastWriteUtc = DateTime.UtcNow;
+		created.BurstStartUtc = DateTime.UtcNow;
 
 		FileRecord record = created;
 
@@ -245,15 +245,15 @@ public sealed class ThreatMonitor
 
 		try
 		{
-			bool isExplorer = string.Equals(record.FilePath, "explorer.exe", StringComparison.OrdinalIgnoreCase);
-			bool isExplorerPath = !string.IsNullOrWhiteSpace(record.Comment) &&
-					   record.Comment.IndexOf("explorer.exe", StringComparison.OrdinalIgnoreCase) >= 0 &&
-					   record.Comment.StartsWith("C:\\", StringComparison.OrdinalIgnoreCase);
+			bool isExplorer = string.Equals(record.ProcessName, "explorer.exe", StringComparison.OrdinalIgnoreCase);
+			bool isExplorerPath = !string.IsNullOrWhiteSpace(record.ImagePath) &&
+					   record.ImagePath.IndexOf("explorer.exe", StringComparison.OrdinalIgnoreCase) >= 0 &&
+					   record.ImagePath.StartsWith("C:\\", StringComparison.OrdinalIgnoreCase);
 
 			// Only explorer.exe under a C:\ path is marked blocked and signed. That gives it the
 			// lower-score rules and the 10-minute alert cooldown in Evaluate.
-			record.IsBlocked = isExplorer & isExplorerPath;
-			record.IsSigned = record.IsBlocked;
+			record.IsExplorer = isExplorer & isExplorerPath;
+			record.IsSigned = record.IsExplorer;
 		}
 		catch
 		{
@@ -310,7 +310,7 @@ public sealed class ThreatMonitor
 	{
 		try
 		{
-			record.ParentId = GetParentProcessId(record.Size);
+			record.ParentId = GetParentProcessId(record.ProcessId);
 		}
 		catch
 		{
@@ -319,17 +319,17 @@ public sealed class ThreatMonitor
 
 		try
 		{
-			SignerInfo? info = FileInfoCache.Get(record.Size);
+			SignerInfo? info = FileInfoCache.Get(record.ProcessId);
 			if (info != null)
 			{
 				// CreateRecord's placeholders count as missing, so the cache fills them.
-				if (string.IsNullOrWhiteSpace(record.Comment) || record.Comment == "C:\\invalid\\path")
+				if (string.IsNullOrWhiteSpace(record.ImagePath) || record.ImagePath == "C:\\invalid\\path")
 				{
-					record.Comment = info.GetImagePath() ?? "C:\\invalid\\path";
+					record.ImagePath = info.GetImagePath() ?? "C:\\invalid\\path";
 				}
-				if (string.IsNullOrWhiteSpace(record.FilePath) || record.FilePath == "unknown")
+				if (string.IsNullOrWhiteSpace(record.ProcessName) || record.ProcessName == "unknown")
 				{
-					record.FilePath = info.GetProcessName() ?? "unknown";
+					record.ProcessName = info.GetProcessName() ?? "unknown";
 				}
 			}
 		}
@@ -345,8 +345,8 @@ public sealed class ThreatMonitor
 			return;
 		}
 
-		record.IsLocked = LolBinChecker.IsLolBinProcess(record.Comment, _config);
-		if (!record.IsLocked || !record.ParentId.HasValue)
+		record.IsLolBin = LolBinChecker.IsLolBinProcess(record.ImagePath, _config);
+		if (!record.IsLolBin || !record.ParentId.HasValue)
 		{
 			return;
 		}
@@ -356,11 +356,11 @@ public sealed class ThreatMonitor
 			string? parentPath = FileInfoCache.Get(record.ParentId.Value)?.GetImagePath();
 			if (!LolBinChecker.IsSafeLolBinParent(parentPath, _config))
 			{
-				record.IsVerified = true;
-				record.Hash = LolBinChecker.BuildDetailMessage(parentPath == null ? "unknown" : Path.GetFileName(parentPath)!, parentPath, record.FilePath, record.Comment);
+				record.HasUnsafeLolBinParent = true;
+				record.LolBinDetail = LolBinChecker.BuildDetailMessage(parentPath == null ? "unknown" : Path.GetFileName(parentPath)!, parentPath, record.ProcessName, record.ImagePath);
 				// A LolBin with an unsafe parent gets +35 here, and Evaluate adds another +35
-				// through IsVerified.
-				record.Attempts = record.Attempts + 35;
+				// through HasUnsafeLolBinParent.
+				record.Score = record.Score + 35;
 			}
 		}
 		catch
@@ -374,27 +374,27 @@ public sealed class ThreatMonitor
 	/// </summary>
 	private void UpdateBurst(FileRecord record, bool isCreate)
 	{
-		DateTime now = record.ModifiedUtc;
-		if (now - record.LastWriteUtc > TimeSpan.FromSeconds(1))
+		DateTime now = record.LastEventUtc;
+		if (now - record.BurstStartUtc > TimeSpan.FromSeconds(1))
 		{
-			record.LastWriteUtc = now;
-			record.RenameCount = 0;
+			record.BurstStartUtc = now;
+			record.BurstCreateCount = 0;
 		}
 
 		if (isCreate)
 		{
-			record.RenameCount = record.RenameCount + 1;
+			record.BurstCreateCount = record.BurstCreateCount + 1;
 		}
 
-		if (record.RenameCount >= 20)
+		if (record.BurstCreateCount >= 20)
 		{
-			int holdSeconds = record.RenameCount switch
+			int holdSeconds = record.BurstCreateCount switch
 			{
 				>= 100 => 10,
 				>= 50 => 6,
 				_ => 3
 			};
-			record.LastAccessUtc = now.AddSeconds(holdSeconds);
+			record.SampleUntilUtc = now.AddSeconds(holdSeconds);
 		}
 	}
 
@@ -404,30 +404,30 @@ public sealed class ThreatMonitor
 	/// </summary>
 	private bool ShouldSampleEntropy(FileRecord record, string extension)
 	{
-		return record.ModifiedUtc < record.LastAccessUtc
-			|| record.ChildCount > 0
-			|| record.RetryCount <= 3
+		return record.LastEventUtc < record.SampleUntilUtc
+			|| record.FileCount > 0
+			|| record.CreateCount <= 3
 			|| IsCriticalExtension(extension)
-			|| record.RetryCount % 8 == 0;
+			|| record.CreateCount % 8 == 0;
 	}
 
 	private void Evaluate(FileRecord record)
 	{
 		int score = 0;
 
-		score += record.ChildCount * 3;
-		score += record.WriteCount * 2;
+		score += record.FileCount * 3;
+		score += record.HighEntropyWriteCount * 2;
 
-		if (record.RetryCount > 20) { score += 2; }
-		if (record.RetryCount > 50) { score += 3; }
-		if (record.ErrorCount > 100) { score += 2; }
+		if (record.CreateCount > 20) { score += 2; }
+		if (record.CreateCount > 50) { score += 3; }
+		if (record.EventCount > 100) { score += 2; }
 
-		if (record.ScanCount >= 10) { score += 4; }
-		if (record.ScanCount >= 50) { score += 8; }
-		if (record.ScanCount >= 150) { score += 12; }
+		if (record.CloseCount >= 10) { score += 4; }
+		if (record.CloseCount >= 50) { score += 8; }
+		if (record.CloseCount >= 150) { score += 12; }
 
 		WiperStats? wiper = null;
-		if (_wiperStats.TryGetValue(record.Size, out WiperStats? stats))
+		if (_wiperStats.TryGetValue(record.ProcessId, out WiperStats? stats))
 		{
 			wiper = stats;
 			// Event volume adds at most 15 points. For example, 230 events add 15, not 23.
@@ -447,14 +447,14 @@ public sealed class ThreatMonitor
 			score += 3;
 		}
 
-		if (record.IsVerified)
+		if (record.HasUnsafeLolBinParent)
 		{
 			score += 35;
 		}
 
 		// Signer == default together with a C:\ image path is treated as a system process. It
 		// loses 20 points, floored at 0.
-		bool isSystemProcess = record.Signer == default && record.Comment.StartsWith("C:\\", StringComparison.OrdinalIgnoreCase);
+		bool isSystemProcess = record.Signer == default && record.ImagePath.StartsWith("C:\\", StringComparison.OrdinalIgnoreCase);
 		if (isSystemProcess)
 		{
 			score -= 20;
@@ -464,7 +464,7 @@ public sealed class ThreatMonitor
 			}
 		}
 
-		record.Attempts = score;
+		record.Score = score;
 
 		int minimumScore = _config.MinimumScore;
 		int minimumFiles = _config.MinimumFiles;
@@ -485,12 +485,12 @@ public sealed class ThreatMonitor
 
 		// Explorer below the file minimum is capped one point under the threshold. Score alone
 		// can't flag it.
-		if (record.IsBlocked && record.ChildCount < minimumFiles && record.Attempts >= minimumScore)
+		if (record.IsExplorer && record.FileCount < minimumFiles && record.Score >= minimumScore)
 		{
-			record.Attempts = Math.Max(0, minimumScore - 1);
+			record.Score = Math.Max(0, minimumScore - 1);
 		}
 
-		bool meetsThreshold = record.ChildCount >= minimumFiles && !(record.Attempts < minimumScore);
+		bool meetsThreshold = record.FileCount >= minimumFiles && !(record.Score < minimumScore);
 
 		bool wiperTriggered = false;
 		if (wiper != null)
@@ -498,13 +498,13 @@ public sealed class ThreatMonitor
 			switch (_config.WiperSensitivity)
 			{
 				case RansomGuard.WiperSensitivity.Aggressive:
-					wiperTriggered = wiper.Tier >= WiperTier.Tier1 && !(record.Attempts < minimumScore);
+					wiperTriggered = wiper.Tier >= WiperTier.Tier1 && !(record.Score < minimumScore);
 					break;
 				case RansomGuard.WiperSensitivity.Recommended:
-					wiperTriggered = wiper.Tier >= WiperTier.Tier2 && !(record.Attempts < minimumScore);
+					wiperTriggered = wiper.Tier >= WiperTier.Tier2 && !(record.Score < minimumScore);
 					break;
 				case RansomGuard.WiperSensitivity.Conservative:
-					wiperTriggered = wiper.Tier >= WiperTier.Tier3 && !(record.Attempts < minimumScore);
+					wiperTriggered = wiper.Tier >= WiperTier.Tier3 && !(record.Score < minimumScore);
 					break;
 			}
 		}
@@ -517,13 +517,13 @@ public sealed class ThreatMonitor
 			{
 				return;
 			}
-			if (!(record.ChildCount > 0 || record.WriteCount >= 5))
+			if (!(record.FileCount > 0 || record.HighEntropyWriteCount >= 5))
 			{
 				return;
 			}
 		}
 
-		if (record.IsBlocked && record.ChildCount < minimumFiles)
+		if (record.IsExplorer && record.FileCount < minimumFiles)
 		{
 			wiperTriggered = false;
 		}
@@ -550,47 +550,47 @@ public sealed class ThreatMonitor
 	{
 		ScanReport report = new()
 		{
-			Title = record.FilePath ?? "unknown",
-			Description = record.Comment ?? "C:\\invalid\\path",
-			Priority = record.ChildCount,
-			Level = record.WriteCount,
-			Rank = record.ErrorCount,
+			ProcessName = record.ProcessName ?? "unknown",
+			ProcessPath = record.ImagePath ?? "C:\\invalid\\path",
+			FileCount = record.FileCount,
+			HighEntropyWriteCount = record.HighEntropyWriteCount,
+			EventCount = record.EventCount,
 			Warnings = new List<string>(record.ChangedFiles)
 		};
-		report.SetCount(record.Size);
-		report.SetSampleCount(record.Attempts);
-		report.SetStartOffset(record.RetryCount);
-		report.SetEndOffset(record.ScanCount);
-		report.SetWeight(record.EntropyScore);
-		report.SetScore(record.AverageEntropy);
-		report.SetIsQuarantined(record.IsVerified);
-		report.SetReason(record.Hash);
+		report.SetProcessId(record.ProcessId);
+		report.SetScore(record.Score);
+		report.SetCreateCount(record.CreateCount);
+		report.SetCloseCount(record.CloseCount);
+		report.SetAverageEntropy(record.AverageEntropy);
+		report.SetMaxEntropy(record.MaxEntropy);
+		report.SetHasUnsafeLolBinParent(record.HasUnsafeLolBinParent);
+		report.SetReason(record.LolBinDetail);
 
 		ScanReport threat = report;
 
-		if (record.IsVerified)
+		if (record.HasUnsafeLolBinParent)
 		{
 			threat.Errors.Add("Skull-and-Crossbones Approved payload");
 		}
 
-		if (record.ChildCount > 0)
+		if (record.FileCount > 0)
 		{
-			threat.Errors.Add($"File count {record.ChildCount}");
+			threat.Errors.Add($"File count {record.FileCount}");
 		}
 
-		if (record.WriteCount > 0)
+		if (record.HighEntropyWriteCount > 0)
 		{
-			threat.Errors.Add($"High-entropy files {record.WriteCount}");
+			threat.Errors.Add($"High-entropy files {record.HighEntropyWriteCount}");
 		}
 
-		if (record.RetryCount > 0)
+		if (record.CreateCount > 0)
 		{
-			threat.Errors.Add($"Suspicious Write Attempts {record.RetryCount}");
+			threat.Errors.Add($"Suspicious Write Attempts {record.CreateCount}");
 		}
 
-		if (record.ScanCount > 0)
+		if (record.CloseCount > 0)
 		{
-			threat.Errors.Add($"Mass close rate {record.ScanCount}");
+			threat.Errors.Add($"Mass close rate {record.CloseCount}");
 		}
 
 		if (wiper != null && wiper.Tier != WiperTier.None)
@@ -646,7 +646,7 @@ public sealed class ThreatMonitor
 		lock (_sync)
 		{
 			DateTime now = DateTime.UtcNow;
-			foreach (int processId in _records.Where(entry => now - entry.Value.ModifiedUtc > _staleAfter).Select(entry => entry.Key).ToList())
+			foreach (int processId in _records.Where(entry => now - entry.Value.LastEventUtc > _staleAfter).Select(entry => entry.Key).ToList())
 			{
 				_records.Remove(processId);
 				_wiperStats.Remove(processId);

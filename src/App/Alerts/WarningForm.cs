@@ -36,7 +36,7 @@ namespace App.Alerts
             };
             var header = new Label
             {
-                Text = $"{report.Title} (PID {report.GetCount()}) is changing files like ransomware or a wiper.",
+                Text = $"{report.ProcessName} (PID {report.GetProcessId()}) is changing files like ransomware or a wiper.",
                 Dock = DockStyle.Top,
                 Height = 48,
                 Padding = new Padding(12, 8, 12, 0),
@@ -71,10 +71,10 @@ namespace App.Alerts
         {
             var lines = new List<string>
             {
-                $"Process: {report.Title}",
-                $"Path: {report.Description}",
-                $"Score: {report.GetSampleCount()}  Files: {report.Priority}  High-entropy writes: {report.Level}  Events: {report.Rank}",
-                $"Signer: {report.GetSignerStatus()} {report.GetVendor()}",
+                $"Process: {report.ProcessName}",
+                $"Path: {report.ProcessPath}",
+                $"Score: {report.GetScore()}  Files: {report.FileCount}  High-entropy writes: {report.HighEntropyWriteCount}  Events: {report.EventCount}",
+                $"Signer: {report.GetSignerStatus()} {report.GetPublisher()}",
                 $"SHA-256: {report.GetHashValue()}"
             };
             if (!string.IsNullOrWhiteSpace(report.GetReason())) lines.Add(report.GetReason());
