@@ -1212,18 +1212,18 @@ namespace App.Alerts
                 {
                     // The TimeDateStamp in the PE header counts seconds since the Unix epoch. Some
                     // linkers write a hash here instead, so odd dates are possible.
-                    DateTimeOffset unixDate = DateTimeOffset.FromUnixTimeSeconds((long)timeDateStamp);
+                    DateTimeOffset unixDate = DateTimeOffset.FromUnixTimeSeconds(timeDateStamp);
                     return unixDate.ToString(StringDecoder.GetString5());
                 }
                 catch { return StringDecoder.LookupString1254(); }
         }
 
-        private short Clamp(short num) { if (num > 32767) { PeStructErrors++; return 32767; } else { return num; } }
-        private ushort Clamp(ushort num) { if (num > 65535) { PeStructErrors++; return 65535; } else { return num; } }
-        private int Clamp(int num) { if (num > 2147483647) { PeStructErrors++; return 2147483647; } else { return num; } }
-        private uint Clamp(uint num) { if (num > 4294967295) { PeStructErrors++; return 4294967295; } else { return num; } }
-        private long Clamp(long num) { if (num > 9223372036854775807) { PeStructErrors++; return 9223372036854775807; } else { return num; } }
-        private ulong Clamp(ulong num) { if (num > 18446744073709551615) { PeStructErrors++; return 18446744073709551615; } else { return num; } }
+        private short Clamp(short num) { if (num > short.MaxValue) { PeStructErrors++; return short.MaxValue; } else { return num; } }
+        private ushort Clamp(ushort num) { if (num > ushort.MaxValue) { PeStructErrors++; return ushort.MaxValue; } else { return num; } }
+        private int Clamp(int num) { if (num > int.MaxValue) { PeStructErrors++; return int.MaxValue; } else { return num; } }
+        private uint Clamp(uint num) { if (num > uint.MaxValue) { PeStructErrors++; return uint.MaxValue; } else { return num; } }
+        private long Clamp(long num) { if (num > long.MaxValue) { PeStructErrors++; return long.MaxValue; } else { return num; } }
+        private ulong Clamp(ulong num) { if (num > ulong.MaxValue) { PeStructErrors++; return ulong.MaxValue; } else { return num; } }
 
         /// <summary>
         /// Maps the values defined for the optional header subsystem field. Unknown values fall

@@ -811,7 +811,7 @@ namespace App.Alerts
         /// </summary>
         internal static uint GetSwpNoMove()
         {
-            return 2u;
+            return SwpNoMove;
         }
 
         /// <summary>

@@ -316,8 +316,8 @@ namespace App.Alerts
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                         // Success means at least one row was changed.
@@ -396,25 +396,25 @@ namespace App.Alerts
                         {
                             sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString990(), kind);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString991(), (parentId.HasValue ? ((object)parentId) : ((object)DBNull.Value)));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString991(), (parentId.HasValue ? (object)parentId : DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString992(), level);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString993(), string.IsNullOrEmpty(name) ? StringDecoder.GetString515() : name);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString994(), string.IsNullOrEmpty(path) ? StringDecoder.GetString515() : path);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString995(), string.IsNullOrEmpty(title) ? StringDecoder.GetString515() : title);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString996(), (zoneId.HasValue ? ((object)zoneId) : ((object)DBNull.Value)));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString996(), (zoneId.HasValue ? (object)zoneId : DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString997(), string.IsNullOrEmpty(source) ? StringDecoder.GetString515() : source);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString998(), start);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString999(), end);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1000(), (count.HasValue ? ((object)count) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1001(), (timestamp.HasValue ? ((object)timestamp) : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1000(), (count.HasValue ? (object)count : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1001(), (timestamp.HasValue ? (object)timestamp : DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1002(), (note ?? (object)DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), (value ?? (object)DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1003(), (firstLimit.HasValue ? ((object)firstLimit) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1004(), (secondLimit.HasValue ? ((object)secondLimit) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1003(), (firstLimit.HasValue ? (object)firstLimit : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1004(), (secondLimit.HasValue ? (object)secondLimit : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? DBNull.Value);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? DBNull.Value);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                             // The function returns here, so the update below runs only when a row
@@ -431,8 +431,8 @@ namespace App.Alerts
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString975(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString976(), pageId);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                         return sqlCommand.ExecuteNonQuery() > 0;
@@ -511,19 +511,19 @@ namespace App.Alerts
                             // of the default string.
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1009(), path ?? (object)DBNull.Value);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1010(), title ?? (object)DBNull.Value);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString998(), (start.HasValue ? ((object)start) : ((object)DBNull.Value)));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString999(), (end.HasValue ? ((object)end) : ((object)DBNull.Value)));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1011(), (size.HasValue ? ((object)size) : ((object)DBNull.Value)));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1000(), (count.HasValue ? ((object)count) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1001(), (timestamp.HasValue ? ((object)timestamp) : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString998(), (start.HasValue ? (object)start : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString999(), (end.HasValue ? (object)end : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1011(), (size.HasValue ? (object)size : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1000(), (count.HasValue ? (object)count : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1001(), (timestamp.HasValue ? (object)timestamp : DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1002(), (note ?? (object)DBNull.Value));
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), (value ?? (object)DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1003(), (firstLimit.HasValue ? ((object)firstLimit) : DBNull.Value));
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1004(), (secondLimit.HasValue ? ((object)secondLimit) : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1003(), (firstLimit.HasValue ? (object)firstLimit : DBNull.Value));
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString1004(), (secondLimit.HasValue ? (object)secondLimit : DBNull.Value));
                             // In this method the value objects are mapped from null to DBNull on
                             // both the insert and the update.
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
-                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? DBNull.Value);
+                            sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? DBNull.Value);
                             sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                             return sqlCommand.ExecuteNonQuery() > 0;
@@ -535,8 +535,8 @@ namespace App.Alerts
                         sqlCommand.CommandTimeout = FileClassifier.CommandTimeoutSeconds;
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString981(), key);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString985(), value ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? (object)DBNull.Value);
-                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? (object)DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString986(), firstValue ?? DBNull.Value);
+                        sqlCommand.Parameters.AddWithValue(StringDecoder.GetString987(), secondValue ?? DBNull.Value);
                         sqlCommand.Parameters.AddWithValue(StringDecoder.GetString988(), comment ?? (object)DBNull.Value);
 
                         return sqlCommand.ExecuteNonQuery() > 0;

@@ -262,7 +262,7 @@ namespace App.Alerts
 
         private static Bitmap CreateCopyIcon(int offset = 0)
         {
-            Bitmap bitmap = new Bitmap(16, 16);
+            Bitmap bitmap = new Bitmap(IconSize, IconSize);
             using Graphics graphics = Graphics.FromImage(bitmap);
             graphics.Clear(Color.Transparent);
             using Pen pen = new Pen(Color.White, 1f);
@@ -278,7 +278,7 @@ namespace App.Alerts
 
         private static Bitmap CreateCheckIcon()
         {
-            Bitmap bitmap = new Bitmap(16, 16);
+            Bitmap bitmap = new Bitmap(IconSize, IconSize);
             using Graphics graphics = Graphics.FromImage(bitmap);
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             graphics.Clear(Color.Transparent);
