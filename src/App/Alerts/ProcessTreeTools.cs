@@ -11,6 +11,9 @@ namespace App.Alerts;
 /// </summary>
 static class ProcessTreeTools
 {
+	// Read once: every walk compares each process it visits against this process.
+	private static readonly int CurrentProcessId = Process.GetCurrentProcess().Id;
+
 	internal static bool TrySuspendProcess(int processId)
 	{
 		try
@@ -75,7 +78,7 @@ static class ProcessTreeTools
 	internal static void SuspendProcessTree(int processId)
 	{
 		// Never suspends this process. Doing so would freeze the monitor itself.
-		if (processId == Process.GetCurrentProcess().Id)
+		if (processId == CurrentProcessId)
 		{
 			return;
 		}
@@ -134,7 +137,7 @@ static class ProcessTreeTools
 					pending.Enqueue(childId);
 				}
 				// Skips this process even when it shows up as a descendant.
-				if (childId != Process.GetCurrentProcess().Id && suspended.Add(childId))
+				if (childId != CurrentProcessId && suspended.Add(childId))
 				{
 					TrySuspendProcess(childId);
 				}
@@ -288,7 +291,7 @@ static class ProcessTreeTools
 			return;
 		}
 
-		if (processId != Process.GetCurrentProcess().Id)
+		if (processId != CurrentProcessId)
 		{
 			TryResumeProcess(processId);
 		}
@@ -323,7 +326,7 @@ static class ProcessTreeTools
 			}
 		}
 
-		if (processId == Process.GetCurrentProcess().Id)
+		if (processId == CurrentProcessId)
 		{
 			return;
 		}
