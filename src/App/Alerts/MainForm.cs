@@ -1373,11 +1373,19 @@ namespace App.Alerts {
         private bool IsIgnoredRow(DataGridViewRow row) {
             var path = row.Cells[StringDecoder.GetString617()].Value?.ToString();
             if (string.IsNullOrWhiteSpace(path)) return false;
-            var directory = Path.GetDirectoryName(path)?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
-            if (!string.IsNullOrWhiteSpace(directory) && !directory.EndsWith("\\")) directory += StringDecoder.GetString27();
             return config.IgnoredExtensions.Contains(Path.GetExtension(path).ToLowerInvariant())
-                || config.IgnoredDirectories.Any(s => directory.StartsWith(s, StringComparison.OrdinalIgnoreCase))
+                || IsInIgnoredFolder(path)
                 || config.IsWhitelisted(row.Cells[StringDecoder.GetString627()].Value?.ToString());
+        }
+        private bool IsInIgnoredFolder(string path) {
+            var currentDirectory = Path.GetDirectoryName(path)?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
+            // A trailing backslash is added so that prefix matching stays on folder
+            // boundaries. For example, C:\Data\ matches C:\Data\x.txt but not
+            // C:\DataOld\x.txt; the ignore-folder handler stores its entries with the same
+            // trailing backslash.
+            if (!string.IsNullOrWhiteSpace(currentDirectory) && !currentDirectory.EndsWith("\\")) currentDirectory += StringDecoder.GetString27();
+
+            return config.IgnoredDirectories.Any(s => currentDirectory.StartsWith(s, StringComparison.OrdinalIgnoreCase));
         }
         private static bool RowMatches(DataGridViewRow row, string search) {
             foreach (DataGridViewCell cell in row.Cells) {
@@ -1457,14 +1465,7 @@ namespace App.Alerts {
                 // failure in these checks is swallowed and the row is still added.
                 if (config.IgnoredExtensions.Contains(item.GetExtension())) return;
 
-                var currentDirectory = Path.GetDirectoryName(item.GetFilePath())?.Trim().Replace('/', '\\') ?? StringDecoder.GetString515();
-                // A trailing backslash is added so that prefix matching stays on folder
-                // boundaries. For example, C:\Data\ matches C:\Data\x.txt but not
-                // C:\DataOld\x.txt; the ignore-folder handler stores its entries with the same
-                // trailing backslash.
-                if (!string.IsNullOrWhiteSpace(currentDirectory) && !currentDirectory.EndsWith("\\")) currentDirectory += StringDecoder.GetString27();
-
-                if (config.IgnoredDirectories.Any(s => currentDirectory.StartsWith(s, StringComparison.OrdinalIgnoreCase))) return;
+                if (IsInIgnoredFolder(item.GetFilePath())) return;
             } catch { }
 
             // Process details for this PID are resolved in the background. The results come back
