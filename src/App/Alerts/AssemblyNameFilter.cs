@@ -30,8 +30,6 @@ namespace App.Alerts
             return !string.IsNullOrWhiteSpace(name) && SuspiciousNames.Any(suspicious => name.IndexOf(suspicious, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
-        internal static bool TryResolvePath(int processId, out string path) => PathLookup.TryGetProcessPath(processId, out path);
-
         /// <summary>
         /// A '|'-separated record: SHA-256, signer subject, signer status, signature status text,
         /// certificate expiry and issuer. Without withSigner only the hash is filled in. A file

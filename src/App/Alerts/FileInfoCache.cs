@@ -62,7 +62,7 @@ public sealed class FileInfoCache
         if (!signerInfo.GetIsLocal() && string.IsNullOrWhiteSpace(signerInfo.GetImagePath()))
         {
             string? text;
-            if (AssemblyNameFilter.TryResolvePath(id, out text) && !string.IsNullOrWhiteSpace(text))
+            if (PathLookup.TryGetProcessPath(id, out text) && !string.IsNullOrWhiteSpace(text))
             {
                 signerInfo.SetImagePath(text);
                 signerInfo.SetProcessName(Path.GetFileName(text));
